@@ -1,0 +1,75 @@
+using System;
+using UnityEngine;
+
+public class DriftAnimations : MonoBehaviour
+{
+    private bool moveIng;
+
+    private Vector3 targetPoint;
+
+    private Vector3 myPoint;
+
+    public int RangeX = 20;
+
+    public int RangeY = 20;
+
+    public float speed = 1f;
+
+    private void Start()
+    {
+    }
+
+    private void Update()
+    {
+        if (!this.moveIng)
+        {
+            this.getTargetPoint();
+            this.moveIng = true;
+            base.Invoke("updatePosition", 0.1f);
+        }
+    }
+
+    private void getTargetPoint()
+    {
+        int x = UnityEngine.Random.Range(-this.RangeX, this.RangeX);
+        int y = UnityEngine.Random.Range(-this.RangeY, this.RangeY);
+        this.targetPoint = this.myPoint;
+        this.targetPoint.x = this.targetPoint.x + (float)x;
+        this.targetPoint.y = this.targetPoint.y + (float)y;
+    }
+
+    private void Awake()
+    {
+        this.myPoint = base.transform.localPosition;
+    }
+
+    private void updatePosition()
+    {
+        Vector3 position = base.transform.localPosition;
+        if (position.x > this.targetPoint.x)
+        {
+            position.x -= this.speed;
+        }
+        else if (position.x < this.targetPoint.x)
+        {
+            position.x += this.speed;
+        }
+        if (position.y > this.targetPoint.y)
+        {
+            position.y -= this.speed;
+        }
+        else if (position.y < this.targetPoint.y)
+        {
+            position.y += this.speed;
+        }
+        if (position.x == this.targetPoint.x && position.y == this.targetPoint.y)
+        {
+            this.moveIng = false;
+        }
+        else
+        {
+            base.transform.localPosition = position;
+            base.Invoke("updatePosition", 0.1f);
+        }
+    }
+}
