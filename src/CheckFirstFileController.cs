@@ -1,8 +1,13 @@
+using System.IO;
 using UnityEngine;
 public class CheckFirstFileController : MonoBehaviour {
 
     void Start () {
-        
+        // The bundled first course is unpacked once, on the first run.
+        if (!Directory.Exists(Application.persistentDataPath + "/Config0101"))
+        {
+            CopyZip();
+        }
 	}
 	
 	// Update is called once per frame

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using MusicXML;
+using MusicXml;
 using UnityEngine;
 
 public class MusicResourcePath

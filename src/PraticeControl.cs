@@ -131,7 +131,7 @@ public class PraticeControl : MonoBehaviour
 	}
 
 	void Start(){
-        if (GlobalDataHandle.ConnectType == ConnType.Midi)
+        if (GlobalDataHandle.ConnectType == CommonInformation.ConnectType.NONE)
         {
             var connType = GlobalDataHandle.getUserPreferenceUtil.GetPianoConnType();
             if (connType == "usb")
@@ -183,7 +183,7 @@ public class PraticeControl : MonoBehaviour
 
         currentScore = new Score(xmlCont);
         //加载数据文件（乐谱数据库文件）
-        speed = courseData.musicInfo[GlobalDataHandle.SelectedMusicIndex].speed;
+        speed = (float)courseData.musicInfo[GlobalDataHandle.SelectedMusicIndex].speed;
 
         ScoreDatabase dbRes = new ScoreDatabase(resPath.dbPath);
         dbTimeLine = dbRes.GetTimeLineTable();
@@ -524,8 +524,8 @@ public class PraticeControl : MonoBehaviour
     {
         if (!isPlaying)
         {
-            // Practising with a MIDI keyboard is refused here except in the macOS editor.
-            if (GlobalDataHandle.ConnectType == ConnType.Midi && Application.platform != RuntimePlatform.OSXEditor)
+            // Practising without a connected keyboard is refused here except in the macOS editor.
+            if (GlobalDataHandle.ConnectType == CommonInformation.ConnectType.NONE && Application.platform != RuntimePlatform.OSXEditor)
             {
                 ToastMessage.ShowMessage("请先返回主界面连接钢琴", "Canvas", 2000);
                 return;

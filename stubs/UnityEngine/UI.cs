@@ -1,0 +1,151 @@
+// Stand-in for the Unity engine's UI (UnityEngine.UI and UnityEngine.Events): the components the
+// scripts use, holding their state; nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Driver;
+using UnityEngine.Events;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public class UnityEvent
+    {
+        readonly List<UnityAction> calls = new List<UnityAction>();
+        public void AddListener(UnityAction call) { calls.Add(call); }
+        public void RemoveAllListeners() { calls.Clear(); }
+        public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
+    }
+
+    public class UnityEvent<T0>
+    {
+        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) { calls.Add(call); }
+        public void RemoveAllListeners() { calls.Clear(); }
+        public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in calls.ToArray()) a(arg0); }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : MonoBehaviour
+    {
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    using UnityEngine.EventSystems;
+
+    public class Graphic : UIBehaviour
+    {
+        public Color color = Color.white;
+        public RectTransform rectTransform { get { return (RectTransform)transform; } }
+    }
+
+    public class MaskableGraphic : Graphic { }
+
+    public class Text : MaskableGraphic
+    {
+        public string text = string.Empty;
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public Sprite sprite;
+        public float fillAmount = 1f;
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture;
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable = true;
+        public static Selectable current;
+
+        public void Select() { current = this; }
+        internal virtual void Press() { }
+        internal virtual void Cloned() { }
+    }
+
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+
+        internal override void Press() { onClick.Invoke(); }
+        internal override void Cloned() { onClick = new ButtonClickedEvent(); }
+    }
+
+    public class Toggle : Selectable
+    {
+        public class ToggleEvent : UnityEvent<bool> { }
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        public ToggleGroup group;
+        bool on;
+
+        public bool isOn
+        {
+            get { return on; }
+            set
+            {
+                if (on == value) return;
+                on = value;
+                if (on && group != null)
+                {
+                    foreach (Toggle t in group.Members().Where(t => t != this && t.on)) t.isOn = false;
+                }
+                onValueChanged.Invoke(on);
+            }
+        }
+
+        internal override void Press() { isOn = !isOn; }
+        internal override void Cloned() { onValueChanged = new ToggleEvent(); }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        internal IEnumerable<Toggle> Members()
+        {
+            return Engine.LiveObjects().Select(g => g.GetComponent<Toggle>()).Where(t => t != null && t.group == this);
+        }
+
+        public IEnumerable<Toggle> ActiveToggles() { return Members().Where(t => t.isOn).ToList(); }
+    }
+
+    public class InputField : Selectable
+    {
+        public string text = string.Empty;
+    }
+
+    public struct UIVertex
+    {
+        public Vector3 position;
+        public Color32 color;
+    }
+
+    public class VertexHelper
+    {
+        readonly List<UIVertex> stream = new List<UIVertex>();
+
+        public int currentVertCount { get { return stream.Count; } }
+        public void Clear() { stream.Clear(); }
+        public void GetUIVertexStream(List<UIVertex> output)
+        {
+            output.Clear();
+            output.AddRange(stream);
+        }
+        public void AddUIVertexTriangleStream(List<UIVertex> verts) { stream.AddRange(verts); }
+    }
+
+    public abstract class BaseMeshEffect : UIBehaviour
+    {
+        public abstract void ModifyMesh(VertexHelper vh);
+    }
+}
