@@ -1,4 +1,9 @@
+using System;
 using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using StubServer;
 using UnityEngine;
 using UnityEngine.Driver;
 using Xunit;
@@ -8,6 +13,14 @@ using Xunit;
 /// <summary>A fresh player on the stepped clock, with its own data folder, for each test.</summary>
 static class Player
 {
+    /// <summary>The app's requests keep their own host name and reach the server replacement through this proxy.</summary>
+    static readonly WebProxy proxy = new WebProxy("http://127.0.0.1:9");
+
+    static Player()
+    {
+        HttpClient.DefaultProxy = proxy;
+    }
+
     public static string Fresh(RuntimePlatform platform = RuntimePlatform.OSXEditor)
     {
         Engine.Reset();
@@ -16,6 +29,11 @@ static class Player
         Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Engine.DataFolder = Path.Combine(Path.GetTempPath(), "piano-tests", Path.GetRandomFileName());
         Directory.CreateDirectory(Engine.DataFolder);
+        GlobalDataHandle.Online = false;
+        GlobalDataHandle.Outline = false;
+        GlobalDataHandle.ConnectType = CommonInformation.ConnectType.NONE;
+        GlobalDataHandle.LoginOutReSetData();
+        Scenes.Register();
         return Engine.DataFolder;
     }
 
@@ -24,4 +42,53 @@ static class Player
     {
         for (float t = 0; t < seconds; t += dt) Engine.Frame(dt);
     }
+
+    /// <summary>Runs frames until the condition holds, for at most the given time.</summary>
+    public static bool RunUntil(Func<bool> done, float seconds = 10f, float dt = 0.05f)
+    {
+        for (float t = 0; t < seconds; t += dt)
+        {
+            if (done()) return true;
+            Engine.Frame(dt);
+        }
+        return done();
+    }
+
+    public static void Click(string nameOrPath)
+    {
+        Assert.True(Engine.Click(Host.Find(nameOrPath)), "could not click " + nameOrPath);
+    }
+
+    public static void Type(string nameOrPath, string text)
+    {
+        Host.Find(nameOrPath).GetComponent<UnityEngine.UI.InputField>().text = text;
+    }
+}
+
+/// <summary>The server replacement started in-process on a free port, with the app's proxy pointed at it.</summary>
+sealed class TestServer : IDisposable
+{
+    readonly StringWriter log = new StringWriter();
+    public readonly AppServer Server;
+
+    public TestServer(string seedPath = null, string filesDir = null)
+    {
+        Server = AppServer.Start(0, seedPath, filesDir, TextWriter.Synchronized(log));
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Player).TypeHandle);
+        ProxyAddress(Server.Port);
+    }
+
+    static void ProxyAddress(int port)
+    {
+        ((WebProxy)HttpClient.DefaultProxy).Address = new Uri("http://127.0.0.1:" + port);
+    }
+
+    /// <summary>The latest text code the server "sent" to the phone.</summary>
+    public string CodeFor(string phone)
+    {
+        MatchCollection m = Regex.Matches(log.ToString(), Regex.Escape(phone) + @" code (\d+)");
+        return m.Count == 0 ? null : m[m.Count - 1].Groups[1].Value;
+    }
+
+    public void Dispose() { Server.Stop(); }
 }
