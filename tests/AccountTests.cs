@@ -1,24 +1,334 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using LitJson;
+using StubServer;
+using UnityEngine;
 using UnityEngine.Driver;
+using UnityEngine.UI;
 using Xunit;
 
 public class AccountTests
 {
+    const string Phone = "13800000001";
+
+    static bool Toast(string text) { return Host.Toasts().Contains(text); }
+
+    static void OpenLogin()
+    {
+        Engine.LoadScene("LoginScene");
+        Player.Run(0.2f);
+    }
+
+    /// <summary>Registers Phone through the register panel of LoginScene.</summary>
+    static void Register(TestServer server, string authCode = "LK2024")
+    {
+        OpenLogin();
+        Player.Click("RegisterOpenBtn");
+        Player.Type("PhoneInput", Phone);
+        Player.Click("Reg_CodeBtn");
+        Assert.True(Player.RunUntil(() => server.CodeFor(Phone) != null));
+        Player.Type("AuthCodeInput", authCode);
+        Player.Type("CodeInput", server.CodeFor(Phone));
+        Player.Click("RegisterBtn");
+    }
+
+    static TestServer SignedIn()
+    {
+        Player.Fresh();
+        TestServer server = new TestServer();
+        Register(server);
+        Assert.True(Player.RunUntil(() => Engine.SceneName == "CourseChoiceScene"));
+        return server;
+    }
+
+    /// <summary>Another device's call, straight to the server.</summary>
+    static string Post(TestServer server, string path, string form)
+    {
+        using (HttpClient client = new HttpClient())
+        {
+            StringContent body = new StringContent(form, Encoding.UTF8, "application/x-www-form-urlencoded");
+            return client.PostAsync("http://127.0.0.1:" + server.Server.Port + path, body).Result.Content.ReadAsStringAsync().Result;
+        }
+    }
+
+    /// <summary>Starts a request with a callback and runs frames until it calls back.</summary>
+    static JsonData Call(Action<Action<JsonData>> start)
+    {
+        JsonData reply = null;
+        bool back = false;
+        start(d => { reply = d; back = true; });
+        Assert.True(Player.RunUntil(() => back));
+        return reply;
+    }
+
+    static string SeedWithNewerVersion(bool force)
+    {
+        string path = Path.Combine(Engine.DataFolder, force + "seed.json");
+        string seed = File.ReadAllText(Seed.DefaultPath());
+        File.WriteAllText(path, seed.Replace("\"other\": { \"version\": 0, \"force\": false, \"showVersion\": \"1.0.0\"",
+            "\"other\": { \"version\": 9, \"force\": " + (force ? "true" : "false") + ", \"showVersion\": \"9.0\""));
+        return path;
+    }
+
     [Fact]
-    public void RegisterWithTheTextCodeOpensTheCourseList()
+    public void ANewerVersionOpensTheUpdatePanelAndOnlyAForcedOneCannotBeClosed()
+    {
+        Player.Fresh();
+        using (new TestServer(SeedWithNewerVersion(true)))
+        {
+            OpenLogin();
+            Assert.NotNull(Host.Find("CheckVesionPanl/UpdateBtn"));
+            Assert.Null(Host.Find("CheckVesionPanl/CloseBtn"));
+        }
+        string opened = null;
+        Action<string> report = what => { if (what.StartsWith("open url ")) opened = what; };
+        Engine.Reported += report;
+        try
+        {
+            using (TestServer server = new TestServer(SeedWithNewerVersion(false)))
+            {
+                Register(server);
+                Assert.True(Player.RunUntil(() => Engine.SceneName == "CourseChoiceScene"));
+                OpenLogin();
+                Assert.Equal("9.0", Host.Find("ShowVesionText").GetComponent<Text>().text);
+                Assert.Equal("1.0.0", Host.Find("DescribeText").GetComponent<Text>().text);
+                Player.Click("CheckVesionPanl/UpdateBtn");
+                Assert.Equal("open url http://app-service.example:80/files/app", opened);
+                Player.Run(1f);
+                Assert.Equal("LoginScene", Engine.SceneName);
+                Player.Click("CheckVesionPanl/CloseBtn");
+                Assert.Null(Host.Find("CheckVesionPanl"));
+                Assert.True(Player.RunUntil(() => Engine.SceneName == "CourseChoiceScene"));
+            }
+        }
+        finally { Engine.Reported -= report; }
+    }
+
+    [Fact]
+    public void TheCodeButtonWantsElevenCharactersThenSendsACodeAndCountsDownAMinute()
     {
         Player.Fresh();
         using (TestServer server = new TestServer())
         {
-            Engine.LoadScene("LoginScene");
-            Player.Run(0.2f);
+            OpenLogin();
+            Player.Type("NameInput", "1380000000");
+            Player.Click("CodeBtn");
+            Assert.True(Toast("请输入正确的手机号码"));
+            Player.Type("NameInput", Phone);
+            Player.Click("CodeBtn");
+            Assert.True(Player.RunUntil(() => Toast("验证码发送成功")));
+            Assert.NotNull(server.CodeFor(Phone));
+            Assert.Equal("59s", Host.Find("CodeBtn/CodeTimeText").GetComponent<Text>().text);
+            Player.Run(58.5f);
+            Assert.False(Host.Find("CodeBtn").GetComponent<Button>().interactable);
+            Player.Run(1.5f);
+            Assert.True(Host.Find("CodeBtn").GetComponent<Button>().interactable);
+            Assert.NotNull(Host.Find("CodeBtn/Text"));
+        }
+    }
+
+    [Fact]
+    public void LoginWantsACodeShowsTheServersRefusalAndWithTheRightCodeSavesTheUser()
+    {
+        Player.Fresh();
+        using (TestServer server = new TestServer())
+        {
+            Post(server, "/verify", "phone=" + Phone);
+            Post(server, "/register", "phone=" + Phone + "&authCode=LK2024&code=" + server.CodeFor(Phone));
+            OpenLogin();
+            Player.Type("NameInput", Phone);
+            Player.Click("LoginBtn");
+            Assert.True(Toast("请输入验证码"));
+            Player.Click("CodeBtn");
+            Player.Type("PasswordInput", "0");
+            Player.Click("LoginBtn");
+            Assert.True(Player.RunUntil(() => Toast("验证码错误")));
+            Player.Type("PasswordInput", server.CodeFor(Phone));
+            Player.Click("LoginBtn");
+            Assert.True(Player.RunUntil(() => Engine.SceneName == "CourseChoiceScene"));
+            LoginInfo saved = GlobalDataHandle.getUserPreferenceUtil.GetUserInfo();
+            Assert.Equal(Phone, saved.username);
+            Assert.Equal(GlobalDataHandle.Token, saved.password);
+        }
+    }
+
+    [Fact]
+    public void SwitchingPanelsCarriesPhoneAndCodeBothWays()
+    {
+        Player.Fresh();
+        using (new TestServer())
+        {
+            OpenLogin();
+            Player.Type("NameInput", Phone);
+            Player.Type("PasswordInput", "1234");
             Player.Click("RegisterOpenBtn");
-            Player.Type("PhoneInput", "13800000001");
-            Player.Click("Reg_CodeBtn");
-            Assert.True(Player.RunUntil(() => server.CodeFor("13800000001") != null));
+            Assert.Null(Host.Find("LoginPanl"));
+            Assert.Equal(Phone, Host.Find("PhoneInput").GetComponent<InputField>().text);
+            Assert.Equal("1234", Host.Find("CodeInput").GetComponent<InputField>().text);
+            Player.Type("PhoneInput", "13800000002");
+            Player.Type("CodeInput", "5678");
+            Player.Click("BackBtn");
+            Assert.Null(Host.Find("RegissterPanl"));
+            Assert.Equal("13800000002", Host.Find("NameInput").GetComponent<InputField>().text);
+            Assert.Equal("5678", Host.Find("PasswordInput").GetComponent<InputField>().text);
+        }
+    }
+
+    [Fact]
+    public void RegisterWithTheAuthorisationCodeOpensTheCourseListAndAWrongOneShowsTheServersMessage()
+    {
+        Player.Fresh();
+        using (TestServer server = new TestServer())
+        {
+            Register(server, "WRONG");
+            Assert.True(Player.RunUntil(() => Toast("授权码错误")));
+            Assert.Equal("LoginScene", Engine.SceneName);
             Player.Type("AuthCodeInput", "LK2024");
-            Player.Type("CodeInput", server.CodeFor("13800000001"));
             Player.Click("RegisterBtn");
             Assert.True(Player.RunUntil(() => Engine.SceneName == "CourseChoiceScene"));
+            Assert.Equal(Phone, GlobalDataHandle.getUserPreferenceUtil.GetUserInfo().username);
+        }
+    }
+
+    [Fact]
+    public void TheNextStartLogsInWithTheSavedPhoneAndToken()
+    {
+        using (SignedIn())
+        {
+            string sign = GlobalDataHandle.Sign;
+            Engine.Reset();
+            GlobalDataHandle.Online = false;
+            OpenLogin();
+            Assert.True(Player.RunUntil(() => Engine.SceneName == "CourseChoiceScene"));
+            Assert.NotEqual(sign, GlobalDataHandle.Sign);
+        }
+    }
+
+    [Fact]
+    public void ALoginOnAnotherDeviceSignsThisOneOut()
+    {
+        using (TestServer server = SignedIn())
+        {
+            Player.Run(6f);
+            Assert.Equal("CourseChoiceScene", Engine.SceneName);
+            Post(server, "/verify", "phone=" + Phone);
+            Post(server, "/login", "phone=" + Phone + "&code=" + server.CodeFor(Phone));
+            Assert.True(Player.RunUntil(() => Engine.SceneName == "LoginScene" && Toast("账号在其他设备登录"), 12f));
+            Assert.Equal("", GlobalDataHandle.getUserPreferenceUtil.GetUserInfo().username);
+        }
+    }
+
+    [Fact]
+    public void LogOutClearsTheSavedUserSoTheNextStartStaysOnLogin()
+    {
+        using (SignedIn())
+        {
+            Player.Click("LoginOut");
+            Player.Click("LoginOutBtn");
+            Assert.True(Player.RunUntil(() => Engine.SceneName == "LoginScene"));
+            Assert.Equal("", GlobalDataHandle.getUserPreferenceUtil.GetUserInfo().username);
+            OpenLogin();
+            Player.Run(2f);
+            Assert.Equal("LoginScene", Engine.SceneName);
+        }
+    }
+
+    [Fact]
+    public void UserInfoIsTheSignedInUsers()
+    {
+        using (SignedIn())
+        {
+            JsonData reply = Call(cb => UnitySingleton<UserInfoRequest>.Instance.Request(d => cb(d)));
+            Assert.Equal("1", reply["state"].ToString());
+            Assert.Equal(Phone, reply["data"]["phone"].ToString());
+        }
+    }
+
+    [Fact]
+    public void TodaysHomeworkListsTheSeedsItems()
+    {
+        using (SignedIn())
+        {
+            JsonData reply = Call(cb => UnitySingleton<HomeworkUpdateRequest>.Instance.Request(d => cb(d)));
+            Assert.Equal("1", reply["state"].ToString());
+            Assert.Equal(2, reply["data"].Count);
+        }
+    }
+
+    [Fact]
+    public void AnUploadedRecordingPutsProgressAndTimesIntoTheSelectedNotice()
+    {
+        using (SignedIn())
+        {
+            string mp3 = Path.Combine(Engine.DataFolder, "take.mp3");
+            File.WriteAllBytes(mp3, new byte[] { 1, 2, 3 });
+            GlobalDataHandle.SelectedMusicNotice = null;
+            JsonData reply = Call(cb => UnitySingleton<HomeworeUploadRequest>.Instance.Request(1, "ok", 80, mp3, d => cb(d)));
+            Assert.Equal("1", reply["state"].ToString());
+            Assert.Equal(80, GlobalDataHandle.SelectedMusicNotice.progress);
+            Assert.Equal(1, GlobalDataHandle.SelectedMusicNotice.times);
+        }
+    }
+
+    [Fact]
+    public void DailySignInWorksOnceADayAndShowsInTheMonthsHistory()
+    {
+        using (SignedIn())
+        {
+            Assert.Equal("1", Call(cb => UnitySingleton<DailySignRequest>.Instance.Request(d => cb(d)))["state"].ToString());
+            JsonData again = Call(cb => UnitySingleton<DailySignRequest>.Instance.Request(d => cb(d)));
+            Assert.NotEqual("1", again["state"].ToString());
+            Assert.NotEmpty(again["message"].ToString());
+            DateTime today = DateTime.Today;
+            JsonData history = Call(cb => UnitySingleton<DailySignHistoryRequest>.Instance.Request(today.Year, today.Month, d => cb(d)));
+            Assert.Equal(today.Day, (int)history["data"][0]);
+        }
+    }
+
+    [Fact]
+    public void PracticeEarnsBonusPoints()
+    {
+        using (SignedIn())
+        {
+            JsonData reply = Call(cb => UnitySingleton<MusicPracticeRequest>.Instance.Request(d => cb(d)));
+            Assert.Equal("1", reply["state"].ToString());
+            Assert.True((int)reply["data"]["gain"] > 0);
+        }
+    }
+
+    [Fact]
+    public void NoNetworkARequestInFlightAndAReplyThatNeverComesEachShowTheirToast()
+    {
+        Player.Fresh();
+        Engine.Reachability = NetworkReachability.NotReachable;
+        OpenLogin();
+        Player.Type("NameInput", Phone);
+        Player.Type("PasswordInput", "1234");
+        Player.Click("LoginBtn");
+        Player.Click("CodeBtn");
+        Assert.Equal(new[] { "请检查网络连接", "请检查网络连接", "请检查网络连接" }, Host.Toasts());
+        Assert.True(Host.Find("CodeBtn").GetComponent<Button>().interactable);
+
+        using (TcpListener silent = new TcpListener(IPAddress.Loopback, 0))
+        {
+            silent.Start();
+            ((WebProxy)HttpClient.DefaultProxy).Address = new Uri("http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port);
+            Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            OpenLogin();
+            Player.Type("NameInput", Phone);
+            Player.Click("CodeBtn");
+            Player.Click("RegisterOpenBtn");
+            Player.Click("Reg_CodeBtn");
+            Assert.True(Toast("正在请求数据,请勿重复点击!"));
+            Player.Run(7f);
+            Assert.True(Toast("请检查网络连接"));
+            Player.Run(2.1f);
+            Player.Click("Reg_CodeBtn");
+            Assert.False(Toast("正在请求数据,请勿重复点击!"));
         }
     }
 }
