@@ -142,13 +142,17 @@ public static class Host
     }
 
     /// <summary>An active object of the scene by name, or by a path ending in its name where a name
-    /// repeats ("LoginPanl/CodeBtn"); null when there is none on screen.</summary>
+    /// repeats ("LoginPanl/CodeBtn"), and "#N" after it for the Nth of equal ones ("Button#2");
+    /// null when there is none on screen.</summary>
     public static GameObject Find(string nameOrPath)
     {
+        int hash = nameOrPath.LastIndexOf('#'), nth = 1;
+        bool counted = hash >= 0 && int.TryParse(nameOrPath.Substring(hash + 1), out nth);
+        if (counted) nameOrPath = nameOrPath.Substring(0, hash);
         string[] parts = nameOrPath.Split('/');
         GameObject canvas = GameObject.Find("Canvas");
-        GameObject hit = canvas == null ? null : Search(canvas.transform, parts);
-        if (hit != null) return hit;
+        GameObject hit = canvas == null ? null : Search(canvas.transform, parts, ref nth);
+        if (hit != null || counted) return hit;
         // Objects outside the Canvas (the scripts' singletons): first name, then the path below it.
         GameObject root = GameObject.Find(parts[0]);
         if (root == null || parts.Length == 1) return root;
@@ -156,7 +160,7 @@ public static class Host
         return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
     }
 
-    static GameObject Search(Transform t, string[] parts)
+    static GameObject Search(Transform t, string[] parts, ref int nth)
     {
         if (!t.gameObject.activeInHierarchy) return null;
         Transform a = t;
@@ -166,10 +170,10 @@ public static class Host
             a = a.parent;
             i--;
         }
-        if (i < 0) return t.gameObject;
+        if (i < 0 && --nth == 0) return t.gameObject;
         foreach (Transform child in t)
         {
-            GameObject hit = Search(child, parts);
+            GameObject hit = Search(child, parts, ref nth);
             if (hit != null) return hit;
         }
         return null;
