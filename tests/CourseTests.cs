@@ -84,6 +84,8 @@ public class CourseTests
             Assert.Equal("当前处于WIFI环境下", Text("ContentText"));
             Player.Click("UpdateBtn");
             Assert.StartsWith("下载中(", Text("LoadTxt"));
+            Engine.Frame(0.05f);
+            Assert.Equal("解压中...", Text("LoadTxt"));
             Assert.True(Player.RunUntil(() => Engine.SceneName == "CourseInfoScene"));
             Assert.True(File.Exists(data + "/Config0101/Book1Score0101.xml"));
 

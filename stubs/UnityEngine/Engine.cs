@@ -82,6 +82,7 @@ namespace UnityEngine.Driver
         /// <summary>Runs one frame; on the stepped clock it first moves the clock by dt.</summary>
         public static void Frame(float dt)
         {
+            WWW.Poll();
             if (!RealClock)
             {
                 WWW.Settle();

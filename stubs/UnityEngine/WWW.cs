@@ -37,7 +37,8 @@ namespace UnityEngine
         readonly Task task;
         readonly DateTime started = DateTime.UtcNow;
         readonly string url;
-        volatile bool done;
+        volatile bool completed;
+        bool done;
         byte[] data = new byte[0];
         string failure;
         long received, total;
@@ -55,6 +56,7 @@ namespace UnityEngine
                 task = Task.Run(() => Fetch(form));
             }
             else Finish(null, "unsupported URL");
+            done = completed && task == null;
         }
 
         void ReadFile(string path)
@@ -97,8 +99,18 @@ namespace UnityEngine
         {
             data = bytes ?? new byte[0];
             failure = error;
-            done = true;
-            lock (pending) pending.Remove(this);
+            completed = true;
+        }
+
+        /// <summary>As in Unity, a request that completed in the background is seen as done on the main
+        /// thread from the next frame on.</summary>
+        internal static void Poll()
+        {
+            lock (pending)
+            {
+                foreach (WWW w in pending.FindAll(x => x.completed)) w.done = true;
+                pending.RemoveAll(x => x.completed);
+            }
         }
 
         /// <summary>On the stepped clock a frame waits (a short while at most) for requests in flight,
@@ -122,9 +134,9 @@ namespace UnityEngine
         {
             get
             {
-                if (done) return 1f;
+                if (done || completed) return 1f;
                 long t = Interlocked.Read(ref total);
-                return t > 0 ? (float)Interlocked.Read(ref received) / t * 0.99f : 0f;
+                return t > 0 ? (float)Interlocked.Read(ref received) / t : 0f;
             }
         }
 
