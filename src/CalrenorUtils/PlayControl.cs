@@ -34,8 +34,8 @@ namespace CalrenorUtils
 		// Set when the note is over: a checked note that was not played right.
 		public bool _toneFault;
 		// Milliseconds from the start of the piece.
-		public int startTime;
-		public int endTime;
+		internal int startTime;
+		internal int endTime;
 
 		internal bool started;
 		internal bool played;
@@ -68,6 +68,7 @@ namespace CalrenorUtils
 		}
 
 		public delegate void NoteListener(NoteObject note, InputCheckInfo info);
+		// The screen passes no key listener; the type only fills the constructor's place.
 		public delegate void KeyListener(KeyboardMapItem key);
 
 		public const int EasyWindow = 300;
@@ -77,7 +78,6 @@ namespace CalrenorUtils
 
 		private List<NoteObject> notes = new List<NoteObject>();
 		private NoteListener noteListener;
-		private KeyListener keyListener;
 		private Dictionary<int, KeyboardMapItem> keyMap = new Dictionary<int, KeyboardMapItem>();
 		private int totleTime;
 		private int timeLine;
@@ -88,9 +88,7 @@ namespace CalrenorUtils
 
 		/// <summary>
 		/// Builds the notes with their times at scoreInfo.tempo (beats per minute) and their marks
-		/// on the page images. The mark prefab (notePrefab when noteMarkPrefab is null; none when
-		/// both are) needs an Image; it gets a NoteMark if it has none. keyListener, when given, is
-		/// told of every key going down or up while playing.
+		/// on the page images. The mark prefab needs an Image; it gets a NoteMark if it has none.
 		/// </summary>
 		public PlayControl(ScoreDbScoreInfo scoreInfo, List<ScoreDbTimeline> timeline, List<ScoreDbMeasure> measures,
 			List<ScoreDbNote> dbNotes, GameObject notePrefab, GameObject noteMarkPrefab, List<RawImage> pages,
@@ -102,7 +100,6 @@ namespace CalrenorUtils
 			}
 			active = this;
 			this.noteListener = noteListener;
-			this.keyListener = keyListener;
 
 			float msPerBeat = 60000f / (scoreInfo.tempo > 0 ? scoreInfo.tempo : 60f);
 			Dictionary<int, float> measureStart = new Dictionary<int, float>();
@@ -122,7 +119,6 @@ namespace CalrenorUtils
 			{
 				staffCount = System.Math.Max(staffCount, dbNote.staff);
 			}
-			GameObject markPrefab = noteMarkPrefab != null ? noteMarkPrefab : notePrefab;
 
 			foreach (ScoreDbNote dbNote in dbNotes)
 			{
@@ -138,9 +134,9 @@ namespace CalrenorUtils
 				note.startTime = (int)System.Math.Round((measureBeat + dbNote.startBeat) * msPerBeat);
 				note.endTime = (int)System.Math.Round((measureBeat + dbNote.startBeat + dbNote.beats) * msPerBeat);
 				ScoreDbMeasure measure;
-				if (markPrefab != null && measureByNum.TryGetValue(dbNote.measureNum, out measure) && measure.page >= 1 && measure.page <= pages.Count)
+				if (noteMarkPrefab != null && measureByNum.TryGetValue(dbNote.measureNum, out measure) && measure.page >= 1 && measure.page <= pages.Count)
 				{
-					note.mark = MakeMark(markPrefab, pages[measure.page - 1], scoreInfo.pageHeight, measure, dbNote, staffCount);
+					note.mark = MakeMark(noteMarkPrefab, pages[measure.page - 1], scoreInfo.pageHeight, measure, dbNote, staffCount);
 				}
 				if (notes.Count > 0)
 				{
@@ -182,14 +178,10 @@ namespace CalrenorUtils
 
 		/// <summary>
 		/// modeArr has one array per staff, indexed by measure number: -1 marks a measure played
-		/// for the student, not checked. keyMap, when given, is the key state table to keep.
+		/// for the student, not checked.
 		/// </summary>
 		public void SetInputInfo(List<int[]> modeArr, Dictionary<int, KeyboardMapItem> keyMap, WAIT_STATUS waitStatus, CHECK_FLAG checkFlag, INPUT_LEVEL level)
 		{
-			if (keyMap != null)
-			{
-				this.keyMap = keyMap;
-			}
 			foreach (NoteObject note in notes)
 			{
 				int[] modes = modeArr[System.Math.Min(System.Math.Max(note.dbNote.staff, 1), modeArr.Count) - 1];
@@ -302,10 +294,6 @@ namespace CalrenorUtils
 					key.status = false;
 					key.upTime = timeLine;
 					key.pressedTime = key.upTime - key.downTime;
-					if (keyListener != null)
-					{
-						keyListener(key);
-					}
 				}
 			}
 			foreach (int id in down)
@@ -322,10 +310,6 @@ namespace CalrenorUtils
 					key.status = true;
 					key.downTime = timeLine;
 					key.isTrigger = playing && MatchKey(id);
-					if (keyListener != null)
-					{
-						keyListener(key);
-					}
 				}
 			}
 		}
