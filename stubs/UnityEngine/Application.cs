@@ -8,7 +8,7 @@ using UnityEngine.Driver;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { OSXEditor = 0, IPhonePlayer = 8, Android = 11 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public enum KeyCode { None = 0, Escape = 27 }
 
@@ -122,7 +122,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get { return Engine.FrameTime; } }
-        public static float deltaTime { get { return Engine.DeltaTime; } }
     }
 
     public static class SleepTimeout
@@ -187,7 +186,7 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public static class SceneManager
     {

@@ -43,7 +43,6 @@ namespace UnityEngine.Driver
 
         internal static double Now { get { return RealClock ? watch.Elapsed.TotalSeconds : stepped; } }
         internal static float FrameTime;
-        internal static float DeltaTime;
 
         public static void Report(string what)
         {
@@ -90,7 +89,6 @@ namespace UnityEngine.Driver
             }
             FrameCount++;
             float now = (float)Now;
-            DeltaTime = now - FrameTime;
             FrameTime = now;
             keysDown.Clear();
             keysDown.UnionWith(keysQueued);

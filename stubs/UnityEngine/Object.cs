@@ -199,8 +199,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return position; } set { position = value; } }
         public Vector3 localScale { get { return scale; } set { scale = value; } }
         public Transform parent { get { return parentT; } set { SetParent(value); } }
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
         public void SetParent(Transform p) { SetParent(p, true); }

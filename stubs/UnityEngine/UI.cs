@@ -46,20 +46,18 @@ namespace UnityEngine.UI
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
 
-    public class MaskableGraphic : Graphic { }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text = string.Empty;
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite;
         public float fillAmount = 1f;
     }
 
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
         public Texture texture;
     }
@@ -134,7 +132,6 @@ namespace UnityEngine.UI
     {
         readonly List<UIVertex> stream = new List<UIVertex>();
 
-        public int currentVertCount { get { return stream.Count; } }
         public void Clear() { stream.Clear(); }
         public void GetUIVertexStream(List<UIVertex> output)
         {
