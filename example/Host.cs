@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -86,57 +85,49 @@ public static class Host
         if (line.Length == 0 || line.StartsWith("#")) return true;
         string[] p = line.Split(' ', 2);
         string cmd = p[0], rest = p.Length > 1 ? p[1].Trim() : string.Empty;
-        try
+        switch (cmd)
         {
-            switch (cmd)
-            {
-                case "click":
-                    GameObject target = Find(rest);
-                    if (target == null) output.WriteLine("nothing happened: no " + rest + " on screen");
-                    else if (!Engine.Click(target)) output.WriteLine("nothing happened: " + rest + " is not an enabled, interactable button");
-                    break;
-                case "type":
-                    string[] q = rest.Split(' ', 2);
-                    GameObject field = Find(q[0]);
-                    InputField input = field == null ? null : field.GetComponent<InputField>();
-                    if (input == null) output.WriteLine("nothing happened: no input field " + q[0] + " on screen");
-                    else input.text = q.Length > 1 ? q[1] : string.Empty;
-                    break;
-                case "native":
-                    string[] m = rest.Split(' ', 2);
-                    GameObject info = GameObject.Find("CommonInformation");
-                    if (info == null) output.WriteLine("nothing happened: no CommonInformation object yet");
-                    else if (m[0].Length == 0 || typeof(CommonInformation).GetMethod(m[0]) == null) output.WriteLine("nothing happened: CommonInformation has no method " + m[0]);
-                    else info.SendMessage(m[0], m.Length > 1 ? m[1] : string.Empty);
-                    break;
-                case "back":
-                    Engine.PressKey(KeyCode.Escape);
-                    break;
-                case "load":
-                    if (Engine.HasScene(rest)) Engine.LoadScene(rest);
-                    else output.WriteLine("nothing happened: no scene " + rest);
-                    break;
-                case "show":
-                    output.Write(Show());
-                    break;
-                case "wait":
-                    if (!double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out wait) || wait < 0)
-                    {
-                        wait = 0;
-                        output.WriteLine("usage: wait SECONDS");
-                    }
-                    break;
-                case "quit":
-                    return false;
-                default:
-                    output.WriteLine("commands: click NAME | type NAME TEXT | native METHOD [ARG] | back | load SCENE | show | wait SECONDS | quit");
-                    break;
-            }
-        }
-        catch (Exception e)
-        {
-            // As in Unity, an exception in a script is logged and the player goes on.
-            Debug.LogException(e is TargetInvocationException t && t.InnerException != null ? t.InnerException : e);
+            case "click":
+                GameObject target = Find(rest);
+                if (target == null) output.WriteLine("nothing happened: no " + rest + " on screen");
+                else if (!Engine.Click(target)) output.WriteLine("nothing happened: " + rest + " is not an enabled, interactable button");
+                break;
+            case "type":
+                string[] q = rest.Split(' ', 2);
+                GameObject field = Find(q[0]);
+                InputField input = field == null ? null : field.GetComponent<InputField>();
+                if (input == null) output.WriteLine("nothing happened: no input field " + q[0] + " on screen");
+                else input.text = q.Length > 1 ? q[1] : string.Empty;
+                break;
+            case "native":
+                string[] m = rest.Split(' ', 2);
+                GameObject info = GameObject.Find("CommonInformation");
+                if (info == null) output.WriteLine("nothing happened: no CommonInformation object yet");
+                else if (m[0].Length == 0 || typeof(CommonInformation).GetMethod(m[0]) == null) output.WriteLine("nothing happened: CommonInformation has no method " + m[0]);
+                else info.SendMessage(m[0], m.Length > 1 ? m[1] : string.Empty);
+                break;
+            case "back":
+                Engine.PressKey(KeyCode.Escape);
+                break;
+            case "load":
+                if (Engine.HasScene(rest)) Engine.LoadScene(rest);
+                else output.WriteLine("nothing happened: no scene " + rest);
+                break;
+            case "show":
+                output.Write(Show());
+                break;
+            case "wait":
+                if (!double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out wait) || wait < 0)
+                {
+                    wait = 0;
+                    output.WriteLine("usage: wait SECONDS");
+                }
+                break;
+            case "quit":
+                return false;
+            default:
+                output.WriteLine("commands: click NAME | type NAME TEXT | native METHOD [ARG] | back | load SCENE | show | wait SECONDS | quit");
+                break;
         }
         return true;
     }
