@@ -81,15 +81,14 @@ namespace UnityEngine.Driver
         /// <summary>Runs one frame; on the stepped clock it first moves the clock by dt.</summary>
         public static void Frame(float dt)
         {
-            WWW.Poll();
             if (!RealClock)
             {
                 WWW.Settle();
                 stepped += dt;
             }
+            WWW.Poll();
             FrameCount++;
-            float now = (float)Now;
-            FrameTime = now;
+            FrameTime = (float)Now;
             keysDown.Clear();
             keysDown.UnionWith(keysQueued);
             keysQueued.Clear();
@@ -233,14 +232,17 @@ namespace UnityEngine.Driver
         {
             foreach (Component c in go.components.ToArray())
             {
-                if (c is Behaviour b && b.state.enabledCalled)
-                {
-                    b.state.enabledCalled = false;
-                    Call(b, "OnDisable");
-                }
+                if (c is Behaviour b) Disable(b);
                 if (c is MonoBehaviour m) StopCoroutines(m, x => true);
             }
             foreach (Transform t in go.transform.children.ToArray()) Sleep(t.gameObject);
+        }
+
+        static void Disable(Behaviour b)
+        {
+            if (!b.state.enabledCalled) return;
+            b.state.enabledCalled = false;
+            Call(b, "OnDisable");
         }
 
         internal static void ActivationChanged(GameObject go, bool was)
@@ -256,11 +258,7 @@ namespace UnityEngine.Driver
         {
             if (b.gameObject.isAsset || deferWake || !b.gameObject.activeInHierarchy) return;
             if (b.isEnabled) WakeOne(b);
-            else if (b.state.enabledCalled)
-            {
-                b.state.enabledCalled = false;
-                Call(b, "OnDisable");
-            }
+            else Disable(b);
         }
 
         internal static void Call(Behaviour b, string method, params object[] args)
@@ -352,24 +350,26 @@ namespace UnityEngine.Driver
 
         static void DestroyComponent(Component c)
         {
-            if (c is Behaviour b && b.state.enabledCalled) { b.state.enabledCalled = false; Call(b, "OnDisable"); }
-            if (c is Behaviour a && a.state.awoken) Call(a, "OnDestroy");
+            TearDown(c);
+            c.gameObject.components.Remove(c);
+        }
+
+        static void TearDown(Component c)
+        {
+            if (c is Behaviour b)
+            {
+                Disable(b);
+                if (b.state.awoken) Call(b, "OnDestroy");
+            }
             if (c is MonoBehaviour m) StopCoroutines(m, x => true);
             c.destroyed = true;
-            c.gameObject.components.Remove(c);
         }
 
         static void DestroyNow(GameObject go)
         {
             if (go.destroyed) return;
             foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
-            foreach (Component c in go.components.ToArray())
-            {
-                if (c is Behaviour b && b.state.enabledCalled) { b.state.enabledCalled = false; Call(b, "OnDisable"); }
-                if (c is Behaviour a && a.state.awoken) Call(a, "OnDestroy");
-                if (c is MonoBehaviour m) StopCoroutines(m, x => true);
-                c.destroyed = true;
-            }
+            foreach (Component c in go.components.ToArray()) TearDown(c);
             go.destroyed = true;
             if (go.transform.parentT != null) go.transform.parentT.children.Remove(go.transform);
             objects.Remove(go);

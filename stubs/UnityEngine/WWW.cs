@@ -38,7 +38,7 @@ namespace UnityEngine
         readonly DateTime started = DateTime.UtcNow;
         readonly string url;
         volatile bool completed;
-        bool done;
+        bool seen, done;
         byte[] data = new byte[0];
         string failure;
         long received, total;
@@ -102,14 +102,15 @@ namespace UnityEngine
             completed = true;
         }
 
-        /// <summary>As in Unity, a request that completed in the background is seen as done on the main
-        /// thread from the next frame on.</summary>
+        /// <summary>As in Unity, a request that completed in the background shows progress 1 for a frame
+        /// and is seen as done on the main thread from the next frame on.</summary>
         internal static void Poll()
         {
             lock (pending)
             {
-                foreach (WWW w in pending.FindAll(x => x.completed)) w.done = true;
-                pending.RemoveAll(x => x.completed);
+                foreach (WWW w in pending.FindAll(x => x.seen)) w.done = true;
+                pending.RemoveAll(x => x.done);
+                foreach (WWW w in pending.FindAll(x => x.completed)) w.seen = true;
             }
         }
 
