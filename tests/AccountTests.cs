@@ -24,7 +24,7 @@ public class AccountTests
     }
 
     /// <summary>Registers Phone through the register panel of LoginScene.</summary>
-    static void Register(TestServer server, string authCode = "LK2024")
+    static void Register(TestServer server, string authCode)
     {
         OpenLogin();
         Player.Click("RegisterOpenBtn");
@@ -36,11 +36,24 @@ public class AccountTests
         Player.Click("RegisterBtn");
     }
 
+    /// <summary>Logs Phone in through the login panel of LoginScene; its account is added behind the
+    /// licence check, which refuses every registration.</summary>
+    static void LogIn(TestServer server)
+    {
+        server.Server.AddUser(Phone);
+        OpenLogin();
+        Player.Type("NameInput", Phone);
+        Player.Click("CodeBtn");
+        Assert.True(Player.RunUntil(() => server.CodeFor(Phone) != null));
+        Player.Type("PasswordInput", server.CodeFor(Phone));
+        Player.Click("LoginBtn");
+    }
+
     static TestServer SignedIn()
     {
         Player.Fresh();
         TestServer server = new TestServer();
-        Register(server);
+        LogIn(server);
         Assert.True(Player.RunUntil(() => Engine.SceneName == "CourseChoiceScene"));
         return server;
     }
@@ -91,7 +104,7 @@ public class AccountTests
         {
             using (TestServer server = new TestServer(SeedWithNewerVersion(false)))
             {
-                Register(server);
+                LogIn(server);
                 Assert.True(Player.RunUntil(() => Engine.SceneName == "CourseChoiceScene"));
                 OpenLogin();
                 Assert.Equal("9.0", Host.Find("ShowVesionText").GetComponent<Text>().text);
@@ -137,8 +150,7 @@ public class AccountTests
         Player.Fresh();
         using (TestServer server = new TestServer())
         {
-            Post(server, "/verify", "phone=" + Phone);
-            Post(server, "/register", "phone=" + Phone + "&authCode=LK2024&code=" + server.CodeFor(Phone));
+            server.Server.AddUser(Phone);
             OpenLogin();
             Player.Type("NameInput", Phone);
             Player.Click("LoginBtn");
@@ -179,18 +191,15 @@ public class AccountTests
     }
 
     [Fact]
-    public void RegisterWithTheAuthorisationCodeOpensTheCourseListAndAWrongOneShowsTheServersMessage()
+    public void TheLicenceCheckRefusesEveryAuthorisationCodeAndRegisteringStaysOnLogin()
     {
         Player.Fresh();
         using (TestServer server = new TestServer())
         {
-            Register(server, "WRONG");
+            Register(server, "ANY");
             Assert.True(Player.RunUntil(() => Toast("授权码错误")));
+            Player.Run(1f);
             Assert.Equal("LoginScene", Engine.SceneName);
-            Player.Type("AuthCodeInput", "LK2024");
-            Player.Click("RegisterBtn");
-            Assert.True(Player.RunUntil(() => Engine.SceneName == "CourseChoiceScene"));
-            Assert.Equal(Phone, GlobalDataHandle.getUserPreferenceUtil.GetUserInfo().username);
         }
     }
 

@@ -10,15 +10,16 @@ public class CourseTests
 {
     const string Failed = "下载失败，请重试!";
 
-    /// <summary>A fresh player registered through the app's requests, on the course list once the
-    /// book config has come; firstCourse unpacks the bundled course into the data folder first.</summary>
+    /// <summary>A fresh player logged in through the app's requests (its account added behind the licence check),
+    /// on the course list once the book config has come; firstCourse unpacks the bundled course into the data folder first.</summary>
     static string SignIn(TestServer server, bool firstCourse = false)
     {
         string data = Player.Fresh();
         if (firstCourse) ZipUtility.UnzipFile(Application.streamingAssetsPath + "/Config0101.zip", data);
+        server.Server.AddUser("13900000001");
         UnitySingleton<VerifyRequest>.Instance.Request("13900000001");
         Assert.True(Player.RunUntil(() => server.CodeFor("13900000001") != null));
-        UnitySingleton<RegisterRequest>.Instance.Request("13900000001", "LK2024", server.CodeFor("13900000001"));
+        UnitySingleton<LoginRequest>.Instance.Request("13900000001", server.CodeFor("13900000001"));
         Assert.True(Player.RunUntil(() => GlobalDataHandle.Online));
         Engine.LoadScene("CourseChoiceScene");
         Player.Run(0.2f);

@@ -146,7 +146,7 @@ namespace StubServer
 				{
 					case "/verify": return Json(200, Verify(r.Field("phone")));
 					case "/login": return Json(200, Login(r.Field("phone"), r.Field("code")));
-					case "/register": return Json(200, Register(r.Field("phone"), r.Field("authCode"), r.Field("code")));
+					case "/register": return Json(200, Register());
 					case "/auto-login": return Json(200, AutoLogin(r.Field("phone"), user));
 					case "/online": return Json(200, Online(r.Field("phone"), r.Field("sign")));
 					case "/upgrade": return Json(200, Upgrade(r.Field("devtype"), ToInt(r.Field("version"))));
@@ -226,23 +226,20 @@ namespace StubServer
 			return CodeMatches(phone, code) ? NewSession(user) : Reply("result", 400, "验证码错误");
 		}
 
-		private JsonObject Register(string phone, string authCode, string code)
+		/// <summary>The authorisation code is the product's licence check, which this replacement cannot
+		/// serve: it refuses every code. Accounts come only from a test's own call to AddUser.</summary>
+		private static JsonObject Register()
 		{
-			if (!seed.AuthCodes.Contains(authCode))
+			return Reply("result", 400, "授权码错误");
+		}
+
+		/// <summary>An account as if registered elsewhere, for tests only.</summary>
+		public void AddUser(string phone)
+		{
+			lock (gate)
 			{
-				return Reply("result", 400, "授权码错误");
+				users[phone] = new User { Phone = phone };
 			}
-			if (!CodeMatches(phone, code))
-			{
-				return Reply("result", 400, "验证码错误");
-			}
-			if (users.ContainsKey(phone))
-			{
-				return Reply("result", 400, "该手机号已注册，请直接登录");
-			}
-			User user = new User { Phone = phone };
-			users[phone] = user;
-			return NewSession(user);
 		}
 
 		private JsonObject AutoLogin(string phone, User user)

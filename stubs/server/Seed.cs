@@ -1,5 +1,5 @@
 // Stand-in for the app's server (a replacement written from the app's scripts, not the real server).
-// The seed file: authorisation codes, latest app versions, books with courses, today's homework.
+// The seed file: latest app versions, books with courses, today's homework.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,7 +13,6 @@ namespace StubServer
 	public sealed class Seed
 	{
 		public string Host = "app-service.example:80";   // public host:port of zipUrl, without "http://"
-		public List<string> AuthCodes = new List<string>();
 		public int SignPoints = 5;
 		public int PracticePoints = 1;
 		public Dictionary<string, AppVersion> Versions = new Dictionary<string, AppVersion>();   // "ios", "android", "other"
