@@ -39,6 +39,7 @@ public class CourseUpdateRequest : UnitySingleton<CourseUpdateRequest>
         }
 
         RequestCallBack = listen;
+        requestBack = false;
         inRequest = true;
         requestIenum = HttpGet(id,version);
         StartCoroutine(requestIenum);
@@ -105,9 +106,9 @@ public class CourseUpdateRequest : UnitySingleton<CourseUpdateRequest>
         else
         {
             ToastMessage.ShowMessage("请检查网络连接", "Canvas", 2000f);
-            if (DownLoadCallBack != null)
+            if (listen != null)
             {
-                DownLoadCallBack(false);
+                listen(false);
             }
             return;
         }

@@ -419,6 +419,9 @@ public class PraticeControl : MonoBehaviour
 		btnEnd.onClick.AddListener (delegate () {
 			OnBtnBack ();
 		});
+		btnAgain.onClick.AddListener (delegate () {
+			OnBtnAgain ();
+		});
         btnReplay.onClick.AddListener(delegate ()
         {
             OnBtnReplay();
@@ -533,6 +536,8 @@ public class PraticeControl : MonoBehaviour
             btnPlayback.gameObject.SetActive(false);
             SetPercentage(0f);
             beatPoint = 0;//节拍器
+            rightCount = 0;
+            errorCount = 0;
             //伴奏
             audioSource.Play();
             accompanimentStartTime = AudioSettings.dspTime;

@@ -104,9 +104,6 @@ public class WelcomeSceneUIController : UIManager {
 	}
 	private void CodeBtnClick(GameObject btn, InputField input){
         Debug.Log("CodeBtnClick");
-    	// The counter is shared by both code buttons, so starting one countdown also resets the
-    	// other.
-    	codeTimeCount = 0;
 		string phone = input.text;
             // Only the length is checked: exactly 11 characters, with no digit check.
             if (phone.Length != 11)
@@ -116,7 +113,10 @@ public class WelcomeSceneUIController : UIManager {
             }
             if (UnitySingleton<VerifyRequest>.Instance.Request(phone, null))
             {
-                // The countdown starts only when the verify request reports it was sent.
+                // The countdown starts only when the verify request reports it was sent. The counter
+                // is shared by both code buttons, so a new countdown ends the one running.
+                StopCodeTime();
+                codeTimeCount = 0;
                 StartCoroutine(CodeTime(btn));
             }
         
@@ -220,7 +220,6 @@ public class WelcomeSceneUIController : UIManager {
 	}
 	/// <summary>
 	/// Counts down from 59 to 0 once per second, so the button stays locked for about 60 seconds.
-	/// Resetting codeTimeCount to 0 elsewhere restarts a running countdown rather than ending it.
 	/// </summary>
 	private IEnumerator CodeTime(GameObject btn){
 		btn.GetComponent<Button>().interactable = false;
@@ -237,6 +236,7 @@ public class WelcomeSceneUIController : UIManager {
 		btn.GetComponent<Button>().interactable = true;
 	}
 	private void StopCodeTime(){
+		StopAllCoroutines();   // the countdown is the only coroutine this controller starts
 		CodeBtn.transform.Find ("Text").gameObject.SetActive (true);
 		GameObject codeText = CodeBtn.transform.Find ("CodeTimeText").gameObject;
 		codeText.SetActive(false);

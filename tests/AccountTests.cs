@@ -159,6 +159,9 @@ public class AccountTests
             Player.Type("PasswordInput", "0");
             Player.Click("LoginBtn");
             Assert.True(Player.RunUntil(() => Toast("验证码错误")));
+            Player.Click("CodeBtn");   // freed by the failed login; the new countdown steps once a second
+            Player.Run(1.5f);
+            Assert.Equal("58s", Host.Find("CodeBtn/CodeTimeText").GetComponent<Text>().text);
             Player.Type("PasswordInput", server.CodeFor(Phone));
             Player.Click("LoginBtn");
             Assert.True(Player.RunUntil(() => Engine.SceneName == "CourseChoiceScene"));
@@ -325,10 +328,11 @@ public class AccountTests
         using (TcpListener silent = new TcpListener(IPAddress.Loopback, 0))
         {
             silent.Start();
-            ((WebProxy)HttpClient.DefaultProxy).Address = new Uri("http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port);
+            TestServer.ProxyAddress(((IPEndPoint)silent.LocalEndpoint).Port);
             Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             OpenLogin();
-            Player.Type("NameInput", Phone);
+            // Another phone: these requests may outlive the test and reach the next test's server.
+            Player.Type("NameInput", "13800000009");
             Player.Click("CodeBtn");
             Player.Click("RegisterOpenBtn");
             Player.Click("Reg_CodeBtn");

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.Driver;
 using UnityEngine.UI;
@@ -137,6 +139,32 @@ public class CourseTests
                 Assert.False(Directory.Exists(data + "/Config010" + course));
             }
             Assert.False(File.Exists(data + ".txt"));
+        }
+    }
+
+    /// <summary>Error paths of the lookup and the download: a download pressed with the network gone
+    /// fails with its toast, and a lookup after an answered one still times out.</summary>
+    [Fact]
+    public void ADownloadWithTheNetworkGoneFailsAndALaterLookupThatNeverAnswersTimesOut()
+    {
+        using (TestServer server = new TestServer())
+        {
+            SignIn(server);
+            OpenCourse(1);
+            Engine.Reachability = NetworkReachability.NotReachable;
+            Player.Click("UpdateBtn");
+            Assert.Contains(Failed, Host.Toasts());
+            Assert.Null(Host.Find("CourseUpdatePanl"));
+
+            Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            using (TcpListener silent = new TcpListener(IPAddress.Loopback, 0))
+            {
+                silent.Start();
+                TestServer.ProxyAddress(((IPEndPoint)silent.LocalEndpoint).Port);
+                Player.Click("Course1");
+                Player.Run(7.5f);
+                Assert.Equal(new[] { "请检查网络连接" }, Host.Toasts());
+            }
         }
     }
 

@@ -78,7 +78,7 @@ sealed class TestServer : IDisposable
         ProxyAddress(Server.Port);
     }
 
-    static void ProxyAddress(int port)
+    public static void ProxyAddress(int port)
     {
         ((WebProxy)HttpClient.DefaultProxy).Address = new Uri("http://127.0.0.1:" + port);
     }

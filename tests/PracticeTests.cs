@@ -43,9 +43,16 @@ public class PracticeTests
     /// <summary>Practises the bundled piece, keys[b] sent on beat b; the end panel's text.</summary>
     static string Practise(string[] keys)
     {
-        RectTransform cursor = Open();
+        Open();
         Assert.Equal("小小音阶", Host.Find("txtTitle").GetComponent<Text>().text);
-        float firstX = cursor.anchoredPosition.x;
+        return Round(keys);
+    }
+
+    /// <summary>One round on the open practice screen, keys[b] sent on beat b; the end panel's text.</summary>
+    static string Round(string[] keys)
+    {
+        RectTransform cursor = Host.Find("imgSystemCursor").GetComponent<Image>().rectTransform;
+        float firstX = 0;
         Assert.True(CountIn());
         // TimeLine runs 150 ms behind the end of the count-in.
         double zero = AudioSettings.dspTime + 0.15;
@@ -53,6 +60,7 @@ public class PracticeTests
         {
             Player.RunUntil(() => AudioSettings.dspTime >= zero + b * Beat, 1f, 0.01f);
             CommonInformation.Instance.GetKeyboardMessage(keys[b]);
+            if (b == 0) firstX = cursor.anchoredPosition.x;
             if (b == 2) Assert.True(cursor.anchoredPosition.x > firstX);
         }
         Assert.True(Player.RunUntil(() => Host.Find("info") != null, 15f));
@@ -73,6 +81,9 @@ public class PracticeTests
     public void EndPanelWeighsRightAgainstWrongNotes()
     {
         Assert.Equal("请继续努力哦！", Practise(new string[0]));
+        Player.Click("btnAgain");
+        Assert.Null(Host.Find("info"));
+        Assert.Equal("哇 ！你好棒！\n全部都弹对了！", Round(Right));
         string[] lateWrong = (string[])Right.Clone();
         lateWrong[9] = lateWrong[10] = "72";
         Assert.Equal("你真棒！", Practise(lateWrong));
@@ -124,15 +135,19 @@ public class PracticeTests
     public void OnlyCheckedKeysInTheirWindowAreRightAndTheEndComesOnce()
     {
         Player.Fresh();
+        GlobalDataHandle.ConnectType = CommonInformation.ConnectType.BLUETOOTH;
         // Measure 1 (checked): 60 62 64 65, a beat each at 60 bpm; measure 2 (played for the student): 67.
         List<ScoreDbNote> notes = new List<ScoreDbNote>();
         int[] pitches = { 60, 62, 64, 65, 67 };
         for (int i = 0; i < 5; i++)
             notes.Add(new ScoreDbNote { number = i + 1, measureNum = i / 4 + 1, staff = 1, pitch = pitches[i], startBeat = i % 4, beats = 1 });
         List<ScoreDbTimeline> timeline = new List<ScoreDbTimeline> { new ScoreDbTimeline { measureNum = 1, beats = 4 }, new ScoreDbTimeline { measureNum = 2, startBeat = 4, beats = 4 } };
+        List<ScoreDbMeasure> measures = new List<ScoreDbMeasure> { new ScoreDbMeasure { number = 1, page = 1 }, new ScoreDbMeasure { number = 2, page = 1 } };
+        GameObject mark = new GameObject("mark");
+        mark.AddComponent<Image>();
         string seen = "";
-        PlayControl pc = new PlayControl(new ScoreDbScoreInfo { tempo = 60, pageHeight = 1000 }, timeline, new List<ScoreDbMeasure>(),
-            notes, null, null, new List<RawImage>(), (n, info) =>
+        PlayControl pc = new PlayControl(new ScoreDbScoreInfo { tempo = 60, pageHeight = 1000 }, timeline, measures,
+            notes, null, mark, new List<RawImage> { new GameObject("page").AddComponent<RawImage>() }, (n, info) =>
             {
                 if (info.lastTrigger) seen += n.dbNote.pitch + (n.isInputType ? n._toneFault ? "x " : "v " : "- ");
                 if (info.endOfScore) seen += "end";
