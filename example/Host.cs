@@ -232,7 +232,6 @@ public static class Host
     {
         if (c == Color.green) return "green";
         if (c == Color.red) return "red";
-        if (c == Color.black) return "black";
         if (c.a == 0f) return "clear";
         return c.ToString();
     }

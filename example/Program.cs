@@ -8,7 +8,7 @@ using UnityEngine.Driver;
 
 static class Program
 {
-    const string Usage = "usage: Example [--scene NAME] [--platform OSXEditor|Android|IPhonePlayer] [--data DIR] [--offline]";
+    const string Usage = "usage: Example [--scene NAME] [--platform OSXEditor|Android] [--data DIR] [--offline]";
 
     static int Main(string[] args)
     {
@@ -33,7 +33,7 @@ static class Program
                     Engine.DataFolder = Path.GetFullPath(value);
                     break;
                 case "--platform" when value != null && Enum.TryParse(value, out platform)
-                    && (platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer):
+                    && (platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.Android):
                     Engine.Platform = platform;
                     break;
                 default:

@@ -41,21 +41,14 @@ public class BTConnectPanel : MonoBehaviour
     public void GetBlueStatus(string msg)
     {
         ClearList();
-        if (msg != "true")
-        {
-            ToastMessage.ShowMessage("正在搜索钢琴...", "Canvas", 2000);
-            CommonInformation.Instance.BeginScanBluetooth();
-        }
+        ToastMessage.ShowMessage("正在搜索钢琴...", "Canvas", 2000);
+        CommonInformation.Instance.BeginScanBluetooth();
     }
 
     private void OnSearchResult(string msg)
     {
         ClearList();
         CommonInformation.BlueInfoList result = JsonMapper.ToObject<CommonInformation.BlueInfoList>(msg);
-        if (result.list == null)
-        {
-            return;
-        }
         foreach (CommonInformation.BlueInfo info in result.list)
         {
             GameObject item = Instantiate(ItemPrefab);

@@ -23,9 +23,5 @@ public class KbdReciver
         {
             CommonInformation.Instance.UsbJoin();
         }
-        else if (type == "bluetooth")
-        {
-            CommonInformation.Instance.BeginScanBluetooth();
-        }
     }
 }

@@ -10,11 +10,6 @@ public class ToastMessage
     public static void ShowMessage(string msg, string parentName, float milliseconds)
     {
         GameObject parent = GameObject.Find(parentName);
-        if (parent == null)
-        {
-            Debug.Log("ToastMessage: no " + parentName + " for " + msg);
-            return;
-        }
         GameObject toast = new GameObject("Toast");
         toast.transform.SetParent(parent.transform);
         toast.AddComponent<Text>().text = msg;

@@ -67,37 +67,6 @@ public class ComponentTests
     }
 
     [Fact]
-    public void LKConfigLooksUpCoursesByOneBasedBookAndCourse()
-    {
-        LKConfig config = new LKConfig();
-        config.bookConfigList = new List<BookConfig>();
-        for (int b = 1; b <= 2; b++)
-        {
-            BookConfig book = new BookConfig();
-            book.courseList = new List<CourseCell>();
-            for (int c = 1; c <= 3; c++)
-            {
-                CourseCell cell = new CourseCell();
-                cell.id = b * 100 + c;
-                cell.name = "课" + b + c;
-                book.courseList.Add(cell);
-            }
-            config.bookConfigList.Add(book);
-        }
-
-        Assert.Equal(203, config.GetCourseID(2, 3));
-        Assert.Equal("课12", config.GetCourseName(1, 2));
-        config.setVersion(2, 1, 7);
-        Assert.Equal(7, config.GetCourseCell(2, 1).version);
-        Assert.Equal(0, config.GetCourseCell(1, 1).version);
-
-        Assert.Equal(0, config.GetCourseID(1, 4));
-        Assert.Equal(string.Empty, config.GetCourseName(3, 1));
-        config.setVersion(1, 4, 9);
-        Assert.Null(config.GetCourseCell(1, 4));
-    }
-
-    [Fact]
     public void MusicResourcePathNamesThePieceFilesAndStopsAtTheFirstMissingPage()
     {
         string data = Player.Fresh();

@@ -10,7 +10,6 @@ public class ShellTests
     public void SplashKeepsTheScreenAwakeAndOpensTheChooserAfterTwoSeconds()
     {
         Player.Fresh();
-        Scenes.Register();
         Engine.LoadScene("LogoScene");
 
         Player.Run(1.9f);
@@ -24,7 +23,6 @@ public class ShellTests
     public void FirstRunUnpacksTheBundledCourseAndLaterRunsLeaveItAlone()
     {
         string data = Player.Fresh();
-        Scenes.Register();
         Engine.LoadScene("LogoScene");
         Player.Run(0.1f);
         Assert.True(File.Exists(data + "/Config0101/course.json"));
@@ -40,7 +38,6 @@ public class ShellTests
     public void LoadingScreenFillsItsProgressAndOpensTheTarget()
     {
         Player.Fresh();
-        Scenes.Register();
         Engine.LoadScene("ChoiceClassScene");
         LoadManager.LoadLoadingScene("RankScene");
         Engine.Frame(0.02f);

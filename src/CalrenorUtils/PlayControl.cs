@@ -101,7 +101,7 @@ namespace CalrenorUtils
 			active = this;
 			this.noteListener = noteListener;
 
-			float msPerBeat = 60000f / (scoreInfo.tempo > 0 ? scoreInfo.tempo : 60f);
+			float msPerBeat = 60000f / scoreInfo.tempo;
 			Dictionary<int, float> measureStart = new Dictionary<int, float>();
 			float endBeat = 0;
 			foreach (ScoreDbTimeline item in timeline)
@@ -122,22 +122,15 @@ namespace CalrenorUtils
 
 			foreach (ScoreDbNote dbNote in dbNotes)
 			{
-				float measureBeat;
-				if (!measureStart.TryGetValue(dbNote.measureNum, out measureBeat))
-				{
-					throw new System.IO.InvalidDataException("Note " + dbNote.number + ": measure " + dbNote.measureNum + " is not in the timeline");
-				}
+				float measureBeat = measureStart[dbNote.measureNum];
 				NoteObject note = new NoteObject();
 				note.dbNote = dbNote;
 				note.idxMeasure = dbNote.measureNum;
 				note.isRest = dbNote.rest;
 				note.startTime = (int)System.Math.Round((measureBeat + dbNote.startBeat) * msPerBeat);
 				note.endTime = (int)System.Math.Round((measureBeat + dbNote.startBeat + dbNote.beats) * msPerBeat);
-				ScoreDbMeasure measure;
-				if (noteMarkPrefab != null && measureByNum.TryGetValue(dbNote.measureNum, out measure) && measure.page >= 1 && measure.page <= pages.Count)
-				{
-					note.mark = MakeMark(noteMarkPrefab, pages[measure.page - 1], scoreInfo.pageHeight, measure, dbNote, staffCount);
-				}
+				ScoreDbMeasure measure = measureByNum[dbNote.measureNum];
+				note.mark = MakeMark(noteMarkPrefab, pages[measure.page - 1], scoreInfo.pageHeight, measure, dbNote, staffCount);
 				if (notes.Count > 0)
 				{
 					notes[notes.Count - 1].next = note;
@@ -184,9 +177,7 @@ namespace CalrenorUtils
 		{
 			foreach (NoteObject note in notes)
 			{
-				int[] modes = modeArr[System.Math.Min(System.Math.Max(note.dbNote.staff, 1), modeArr.Count) - 1];
-				int m = note.dbNote.measureNum;
-				note.isInputType = m < 0 || m >= modes.Length || modes[m] != -1;
+				note.isInputType = modeArr[note.dbNote.staff - 1][note.dbNote.measureNum] != -1;
 			}
 		}
 
@@ -210,7 +201,6 @@ namespace CalrenorUtils
 			foreach (KeyboardMapItem key in keyMap.Values)
 			{
 				key.status = false;
-				key.isTrigger = false;
 			}
 			finishedCount = 0;
 			endSent = false;
@@ -292,8 +282,6 @@ namespace CalrenorUtils
 				if (key.status && !down.Contains(key.keyID))
 				{
 					key.status = false;
-					key.upTime = timeLine;
-					key.pressedTime = key.upTime - key.downTime;
 				}
 			}
 			foreach (int id in down)
@@ -308,14 +296,16 @@ namespace CalrenorUtils
 				if (!key.status)
 				{
 					key.status = true;
-					key.downTime = timeLine;
-					key.isTrigger = playing && MatchKey(id);
+					if (playing)
+					{
+						MatchKey(id);
+					}
 				}
 			}
 		}
 
 		// The unjudged checked note of this pitch whose window holds the present time, nearest first.
-		private bool MatchKey(int pitch)
+		private void MatchKey(int pitch)
 		{
 			NoteObject best = null;
 			foreach (NoteObject note in notes)
@@ -329,7 +319,7 @@ namespace CalrenorUtils
 			}
 			if (best == null)
 			{
-				return false;
+				return;
 			}
 			best.played = true;
 			best.judged = true;
@@ -337,7 +327,6 @@ namespace CalrenorUtils
 			{
 				best.mark.SetRightColor();
 			}
-			return true;
 		}
 
 		private static NoteMark MakeMark(GameObject prefab, RawImage page, float pageHeight, ScoreDbMeasure measure, ScoreDbNote dbNote, int staffCount)

@@ -13,7 +13,6 @@ namespace CalrenorUtils
 		public const int Polyphony = 16;
 
 		private static SynthUtil instance;
-		private static readonly object instanceLock = new object();
 
 		private StreamSynthesizer synthesizer;
 
@@ -21,14 +20,11 @@ namespace CalrenorUtils
 		{
 			get
 			{
-				lock (instanceLock)
+				if (instance == null)
 				{
-					if (instance == null)
-					{
-						instance = new SynthUtil();
-					}
-					return instance;
+					instance = new SynthUtil();
 				}
+				return instance;
 			}
 		}
 

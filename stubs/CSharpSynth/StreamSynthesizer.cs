@@ -36,8 +36,8 @@ namespace CSharpSynth.Synthesis
 		public StreamSynthesizer(int sampleRate, int channels, int polyphony)
 		{
 			this.sampleRate = sampleRate;
-			this.channels = Math.Max(1, channels);
-			this.polyphony = Math.Max(1, polyphony);
+			this.channels = channels;
+			this.polyphony = polyphony;
 			holdFactor = (float)Math.Exp(-1.0 / (HoldDecay * sampleRate));
 			releaseFactor = (float)Math.Exp(-1.0 / (ReleaseDecay * sampleRate));
 		}
@@ -48,7 +48,7 @@ namespace CSharpSynth.Synthesis
 			voice.channel = channel;
 			voice.note = note;
 			voice.step = 2 * Math.PI * 440.0 * Math.Pow(2, (note - 69) / 12.0) / sampleRate;
-			voice.level = 0.3f * Math.Max(0, Math.Min(127, velocity)) / 127f;
+			voice.level = 0.3f * velocity / 127f;
 			lock (sync)
 			{
 				if (voices.Count >= polyphony)

@@ -26,11 +26,6 @@ namespace MusicXml.Parser
 			{
 				doc.Load(reader);
 			}
-			if (doc.DocumentElement.Name != "score-partwise")
-			{
-				throw new FormatException("Not a score-partwise MusicXML document: " + doc.DocumentElement.Name);
-			}
-
 			List<Part> parts = new List<Part>();
 			foreach (XmlElement partElem in doc.DocumentElement.SelectNodes("part"))
 			{
@@ -41,27 +36,15 @@ namespace MusicXml.Parser
 					XmlNode beatsNode = measureElem.SelectSingleNode("attributes/time/beats");
 					if (beatsNode != null)
 					{
-						beats = ParseBeats(beatsNode.InnerText);
+						beats = int.Parse(beatsNode.InnerText, CultureInfo.InvariantCulture);
 					}
 					Measure measure = new Measure();
-					measure.number = measureElem.GetAttribute("number");
 					measure.beats = beats;
 					part.measureList.Add(measure);
 				}
 				parts.Add(part);
 			}
 			return parts;
-		}
-
-		// Composite signatures such as "3+2" add up.
-		private static int ParseBeats(string text)
-		{
-			int sum = 0;
-			foreach (string item in text.Split('+'))
-			{
-				sum += int.Parse(item.Trim(), CultureInfo.InvariantCulture);
-			}
-			return sum;
 		}
 	}
 }

@@ -39,11 +39,6 @@ namespace MusicXml
 	public class Measure
 	{
 		/// <summary>
-		/// The measure's number attribute as written (usually "1", "2", ...).
-		/// </summary>
-		public string number;
-
-		/// <summary>
 		/// Beats of the time signature in force in this measure.
 		/// </summary>
 		public int beats;

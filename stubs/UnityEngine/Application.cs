@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor = 0, IPhonePlayer = 8, Android = 11 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
     public static class Application
     {
@@ -74,7 +74,6 @@ namespace UnityEngine
             }
         }
 
-        public static string GetString(string key) { return GetString(key, string.Empty); }
         public static string GetString(string key, string defaultValue)
         {
             string v;
@@ -98,16 +97,12 @@ namespace UnityEngine
             return Engine.prefabs.TryGetValue(path, out prefab) ? prefab : null;
         }
 
-        /// <summary>A registered prefab, or for a sprite a blank placeholder: the art is not here.</summary>
+        /// <summary>A sprite: a blank placeholder, as the art is not here.</summary>
         public static T Load<T>(string path) where T : Object
         {
-            if (typeof(T) == typeof(Sprite))
-            {
-                Sprite s;
-                if (!sprites.TryGetValue(path, out s)) sprites[path] = s = new Sprite { name = Path.GetFileName(path) };
-                return (T)(Object)s;
-            }
-            return Load(path) as T;
+            Sprite s;
+            if (!sprites.TryGetValue(path, out s)) sprites[path] = s = new Sprite { name = Path.GetFileName(path) };
+            return (T)(Object)s;
         }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
@@ -151,7 +146,6 @@ namespace UnityEngine
     {
         static readonly System.Random random = new System.Random();
         public static int Range(int min, int max) { return max <= min ? min : random.Next(min, max); }
-        public static float Range(float min, float max) { return min + (float)random.NextDouble() * (max - min); }
     }
 
     public interface ICanvasRaycastFilter

@@ -13,7 +13,7 @@ namespace UnityEngine
         internal string methodName;
         internal object wait;
         internal long yieldedAt;
-        internal bool endOfFrame, stopped, done;
+        internal bool endOfFrame, stopped;
         internal double until;
 
         internal bool Ready()
@@ -21,8 +21,6 @@ namespace UnityEngine
             if (yieldedAt >= Engine.FrameCount) return false;
             if (wait is WaitForSeconds) return Engine.FrameTime >= until;
             if (wait is WWW w) return w.isDone;
-            if (wait is AsyncOperation a) return a.isDone;
-            if (wait is Coroutine c) return c.done || c.stopped;
             return true;
         }
     }

@@ -37,7 +37,7 @@ namespace UnityEngine.Driver
         /// <summary>True: the clock is the wall clock. False: the clock moves only by Frame(dt).</summary>
         public static bool RealClock = true;
         public static string SceneName = string.Empty;
-        public static long FrameCount;
+        internal static long FrameCount;
         /// <summary>What the app asks of the phone or the player (native calls, URLs, movies, quit).</summary>
         public static event Action<string> Reported;
 
@@ -408,7 +408,6 @@ namespace UnityEngine.Driver
             }
             if (!more || c.stopped || c.owner.destroyed)
             {
-                c.done = true;
                 coroutines.Remove(c);
                 return;
             }

@@ -38,13 +38,7 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-        public static Object Instantiate(Object original)
-        {
-            if (original is GameObject g) return Engine.Clone(g);
-            Component c = (Component)original;
-            GameObject copy = Engine.Clone(c.gameObject);
-            return copy.components[c.gameObject.components.IndexOf(c)];
-        }
+        public static Object Instantiate(Object original) { return Engine.Clone((GameObject)original); }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type)
@@ -52,7 +46,6 @@ namespace UnityEngine
             foreach (GameObject go in Engine.LiveObjects())
             {
                 if (!go.activeInHierarchy) continue;
-                if (type == typeof(GameObject)) return go;
                 Component c = go.GetComponent(type);
                 if (c != null) return c;
             }
@@ -68,7 +61,6 @@ namespace UnityEngine
         internal bool isAsset;
         internal long order;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             objName = name;
@@ -147,7 +139,6 @@ namespace UnityEngine
         public Transform transform { get { return go.transform; } }
         public override string name { get { return go.name; } set { go.name = value; } }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
     }
 
@@ -184,7 +175,6 @@ namespace UnityEngine
         }
         public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.routine == routine); }
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName == methodName); }
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
         public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
         public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
     }
@@ -198,7 +188,7 @@ namespace UnityEngine
 
         public Vector3 localPosition { get { return position; } set { position = value; } }
         public Vector3 localScale { get { return scale; } set { scale = value; } }
-        public Transform parent { get { return parentT; } set { SetParent(value); } }
+        public Transform parent { get { return parentT; } }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
         public void SetParent(Transform p) { SetParent(p, true); }

@@ -9,7 +9,6 @@ using UnityEngine.Events;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public class UnityEvent
     {
@@ -19,12 +18,10 @@ namespace UnityEngine.Events
         public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
     }
 
+    /// <summary>The scripts only clear it; they add no listener.</summary>
     public class UnityEvent<T0>
     {
-        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in calls.ToArray()) a(arg0); }
+        public void RemoveAllListeners() { }
     }
 }
 
@@ -48,7 +45,9 @@ namespace UnityEngine.UI
 
     public class Text : Graphic
     {
-        public string text = string.Empty;
+        string value = string.Empty;
+        /// <summary>Null is kept as "", as Unity's Text does.</summary>
+        public string text { get { return value; } set { this.value = value ?? string.Empty; } }
     }
 
     public class Image : Graphic
@@ -86,35 +85,17 @@ namespace UnityEngine.UI
         public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
         public ToggleGroup group;
-        bool on;
-
-        public bool isOn
-        {
-            get { return on; }
-            set
-            {
-                if (on == value) return;
-                on = value;
-                if (on && group != null)
-                {
-                    foreach (Toggle t in group.Members().Where(t => t != this && t.on)) t.isOn = false;
-                }
-                onValueChanged.Invoke(on);
-            }
-        }
+        public bool isOn;
 
         internal override void Press() { isOn = !isOn; }
-        internal override void Cloned() { onValueChanged = new ToggleEvent(); }
     }
 
     public class ToggleGroup : UIBehaviour
     {
-        internal IEnumerable<Toggle> Members()
+        public IEnumerable<Toggle> ActiveToggles()
         {
-            return Engine.LiveObjects().Select(g => g.GetComponent<Toggle>()).Where(t => t != null && t.group == this);
+            return Engine.LiveObjects().Select(g => g.GetComponent<Toggle>()).Where(t => t != null && t.group == this && t.isOn).ToList();
         }
-
-        public IEnumerable<Toggle> ActiveToggles() { return Members().Where(t => t.isOn).ToList(); }
     }
 
     public class InputField : Selectable

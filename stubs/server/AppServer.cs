@@ -41,7 +41,7 @@ namespace StubServer
 			public readonly List<Upload> Uploads = new List<Upload>();
 		}
 
-		private sealed record Upload(int HomeworkId, int Score, string Msg, int Size);
+		private sealed record Upload(int HomeworkId, int Score);
 
 		/// <summary>The port actually bound (useful when started with port 0).</summary>
 		public int Port { get; private set; }
@@ -103,7 +103,7 @@ namespace StubServer
 					HttpResponse response;
 					try
 					{
-						HttpRequest request = HttpRequest.Read(new BufferedStream(net), net);
+						HttpRequest request = HttpRequest.Read(new BufferedStream(net));
 						if (request == null)
 						{
 							return;
@@ -299,7 +299,7 @@ namespace StubServer
 			{
 				return Reply("result", 404, "课程不存在");
 			}
-			JsonObject reply = new JsonObject { ["result"] = 200, ["enable"] = version == course.Version ? 0 : 1, ["version"] = course.Version };
+			JsonObject reply = new JsonObject { ["result"] = 200, ["enable"] = version == course.Version ? 0 : 1 };
 			if (version != course.Version)
 			{
 				reply["zipUrl"] = seed.Host + "/files/" + Uri.EscapeDataString(course.FileName);
@@ -363,8 +363,7 @@ namespace StubServer
 			{
 				return Reply("state", "0", "作业不存在");
 			}
-			r.Files.TryGetValue("music", out byte[] music);
-			user.Uploads.Add(new Upload(id, ToInt(r.Field("score")), r.Field("msg"), music == null ? 0 : music.Length));
+			user.Uploads.Add(new Upload(id, ToInt(r.Field("score"))));
 			List<Upload> mine = user.Uploads.Where(u => u.HomeworkId == id).ToList();
 			return new JsonObject { ["state"] = "1", ["progress"] = mine.Max(u => u.Score), ["time"] = mine.Count };
 		}

@@ -12,12 +12,9 @@ namespace StubServer
 {
 	internal sealed class HttpRequest
 	{
-		private const int MaxBody = 64 * 1024 * 1024;
-
 		public string Path;
 		public readonly Dictionary<string, string> Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		public readonly Dictionary<string, string> Form = new Dictionary<string, string>();
-		public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
 
 		/// <summary>A form field, or "" when absent.</summary>
 		public string Field(string name)
@@ -30,11 +27,8 @@ namespace StubServer
 			return Headers.TryGetValue(name, out string value) ? value : string.Empty;
 		}
 
-		/// <summary>
-		/// Reads one request from input; null if the peer sent nothing. "Expect: 100-continue" is
-		/// answered on output before the body is read.
-		/// </summary>
-		public static HttpRequest Read(Stream input, Stream output)
+		/// <summary>Reads one request from input; null if the peer sent nothing.</summary>
+		public static HttpRequest Read(Stream input)
 		{
 			string line = ReadLine(input);
 			if (line == null)
@@ -69,15 +63,7 @@ namespace StubServer
 					request.Headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
 				}
 			}
-			if (!int.TryParse("0" + request.Header("Content-Length"), out int length) || length > MaxBody
-				|| request.Header("Transfer-Encoding").Length > 0)
-			{
-				throw new InvalidDataException("need a Content-Length body");
-			}
-			if (request.Header("Expect").Equals("100-continue", StringComparison.OrdinalIgnoreCase))
-			{
-				output.Write(Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n"));
-			}
+			int length = int.Parse("0" + request.Header("Content-Length"));
 			byte[] body = new byte[length];
 			input.ReadExactly(body, 0, length);
 			string type = request.Header("Content-Type");
@@ -102,10 +88,6 @@ namespace StubServer
 				{
 					return line.Length == 0 ? null : throw new InvalidDataException("line cut short");
 				}
-				if (line.Length > 16 * 1024)
-				{
-					throw new InvalidDataException("line too long");
-				}
 				line.WriteByte((byte)b);
 			}
 			return Encoding.UTF8.GetString(line.ToArray()).TrimEnd('\r');
@@ -120,7 +102,7 @@ namespace StubServer
 			}
 		}
 
-		/// <summary>Parts with a filename go to Files, the others to Form.</summary>
+		/// <summary>Parts without a filename go to Form; files (the uploaded recording) are not kept.</summary>
 		private static void ParseMultipart(byte[] body, string boundary, HttpRequest request)
 		{
 			byte[] delimiter = Encoding.ASCII.GetBytes("\r\n--" + boundary);
@@ -143,11 +125,7 @@ namespace StubServer
 				string head = Encoding.UTF8.GetString(body, start, headEnd - start);
 				byte[] data = body.AsSpan(headEnd + 4, next - headEnd - 4).ToArray();
 				string name = HeaderParam(head, "name");
-				if (name != null && HeaderParam(head, "filename") != null)
-				{
-					request.Files[name] = data;
-				}
-				else if (name != null)
+				if (name != null && HeaderParam(head, "filename") == null)
 				{
 					request.Form[name] = Encoding.UTF8.GetString(data);
 				}
