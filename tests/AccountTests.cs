@@ -1,8 +1,6 @@
 using System;
 using System.IO;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
 using LitJson;
 using StubServer;
@@ -325,10 +323,8 @@ public class AccountTests
         Assert.Equal(new[] { "请检查网络连接", "请检查网络连接", "请检查网络连接" }, Host.Toasts());
         Assert.True(Host.Find("CodeBtn").GetComponent<Button>().interactable);
 
-        using (TcpListener silent = new TcpListener(IPAddress.Loopback, 0))
+        using (TestServer.Silent())
         {
-            silent.Start();
-            TestServer.ProxyAddress(((IPEndPoint)silent.LocalEndpoint).Port);
             Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             OpenLogin();
             // Another phone: these requests may outlive the test and reach the next test's server.

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.Driver;
 using UnityEngine.UI;
@@ -157,10 +155,8 @@ public class CourseTests
             Assert.Null(Host.Find("CourseUpdatePanl"));
 
             Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            using (TcpListener silent = new TcpListener(IPAddress.Loopback, 0))
+            using (TestServer.Silent())
             {
-                silent.Start();
-                TestServer.ProxyAddress(((IPEndPoint)silent.LocalEndpoint).Port);
                 Player.Click("Course1");
                 Player.Run(7.5f);
                 Assert.Equal(new[] { "请检查网络连接" }, Host.Toasts());

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using StubServer;
 using UnityEngine;
@@ -78,9 +79,18 @@ sealed class TestServer : IDisposable
         ProxyAddress(Server.Port);
     }
 
-    public static void ProxyAddress(int port)
+    static void ProxyAddress(int port)
     {
         ((WebProxy)HttpClient.DefaultProxy).Address = new Uri("http://127.0.0.1:" + port);
+    }
+
+    /// <summary>A listener that takes connections and never answers, with the app's proxy pointed at it.</summary>
+    public static TcpListener Silent()
+    {
+        TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+        silent.Start();
+        ProxyAddress(((IPEndPoint)silent.LocalEndpoint).Port);
+        return silent;
     }
 
     /// <summary>The latest text code the server "sent" to the phone.</summary>

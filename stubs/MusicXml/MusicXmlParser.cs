@@ -1,5 +1,4 @@
 // Replaces the MusicXml library (a MusicXML score reader): a small working replacement.
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
