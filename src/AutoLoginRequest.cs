@@ -33,14 +33,17 @@ public class AutoLoginRequest: UnitySingleton<AutoLoginRequest>
 	} 
 
 	/// <summary>
-	/// Gives the request 7 seconds. If no reply has come by then, it shows the network notice and
-	/// stops the request, so the callback is not invoked.
+	/// Gives the request 7 seconds. If no reply has come by then, it shows the network notice,
+	/// stops the request and calls back with null.
 	/// </summary>
 	IEnumerator TimeOut(){
 		yield return new WaitForSeconds(7f); 
 		if(!requestBack){
 			ToastMessage.ShowMessage("请检查网络连接", "Canvas",2000f); 
 			StopCoroutine (requestIenum);
+			if (RequestCallBack != null) {
+				RequestCallBack(null);
+			}
 		}
         inRequest = false;
 	}
@@ -57,11 +60,9 @@ public class AutoLoginRequest: UnitySingleton<AutoLoginRequest>
         if (wwwData.isDone) {  
             // Tells TimeOut that a reply arrived, so it will not stop this coroutine.
             requestBack = true;
-            jd = LitJson.JsonMapper.ToObject(wwwData.text);  
-			LitJson.JsonData state = jd["result"];
 			if (wwwData.error != null) { 
 				Debug.Log("数据请求错误"); 
-			}else if(state.ToString() == "200"){ 
+			}else if((jd = LitJson.JsonMapper.ToObject(wwwData.text))["result"].ToString() == "200"){ 
 				Debug.Log("AutoLoginRequest Success");
                 string sign = jd["newSign"].ToString();
                 GlobalDataHandle.Sign = sign;

@@ -71,16 +71,15 @@ public class CheckVesionRequest: UnitySingleton<CheckVesionRequest>
         {
             requestBack = true;
             Debug.Log(wwwData.text);
-            jd = LitJson.JsonMapper.ToObject(wwwData.text); 
             if (wwwData.error != null)
             {
                 Debug.Log("数据请求错误 CheckVesionRequest");
-                // Null tells the callback the request failed, even though the text was parsed.
+                // Null tells the callback the request failed; an error body is not parsed.
                 jd = null;
             }
             else
             {
-
+                jd = LitJson.JsonMapper.ToObject(wwwData.text); 
                 Debug.Log("Success CheckVesionRequest");
             }
         }

@@ -206,9 +206,8 @@ public class CourseUpdateController : UnitySingleton<CourseUpdateController>
     {
         data = _data;
         DownloadCallBackDel = listen;
-        RefreshView();
         // A course with version 0 has no local copy, so the button says download; otherwise it
-        // says update.
+        // says update. Without a network the view's reconnect label replaces either.
         if (curVersion > 0)
         {
             BtnTxt.text = "更新";
@@ -216,6 +215,7 @@ public class CourseUpdateController : UnitySingleton<CourseUpdateController>
         else { 
             BtnTxt.text = "下载";
         }
+        RefreshView();
     }
 
     /// <summary>

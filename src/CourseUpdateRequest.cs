@@ -71,7 +71,6 @@ public class CourseUpdateRequest : UnitySingleton<CourseUpdateRequest>
         {
             requestBack = true;
             Debug.Log(wwwData.text);
-            jd = LitJson.JsonMapper.ToObject(wwwData.text); 
             if (wwwData.error != null)
             {
                 Debug.Log("数据请求错误 CourseUpdateRequest");
@@ -79,7 +78,7 @@ public class CourseUpdateRequest : UnitySingleton<CourseUpdateRequest>
             }
             else
             {
-
+                jd = LitJson.JsonMapper.ToObject(wwwData.text); 
                 Debug.Log("Success CourseUpdateRequest");
             }
         }
@@ -119,13 +118,14 @@ public class CourseUpdateRequest : UnitySingleton<CourseUpdateRequest>
     }
 
     /// <summary>
-    /// Stops every coroutine on this object, including a pending update lookup and its timer.
-    /// Dropping the listener means no result is reported.
+    /// Stops every coroutine on this object, including a pending update lookup and its timer, and
+    /// frees the lookup for the next Request. Dropping the listener means no result is reported.
     /// </summary>
     public void StopDownFile()
     {
         DownLoadCallBack = null;
         StopAllCoroutines();
+        inRequest = false;
     }
 
     public event DownLoadCallBackDelegate DownLoadCallBack;

@@ -60,18 +60,20 @@ public class DailySignHistoryRequest: UnitySingleton<DailySignHistoryRequest>
         if (wwwData.isDone)
         {
             requestBack = true;
-            jd = LitJson.JsonMapper.ToObject(wwwData.text);
-            // A state of "1" marks success. Other states still reach the callback with the parsed
-            // JSON; only a transport error turns it into null.
-            LitJson.JsonData state = jd["state"];
+            // A state of "1" marks success. Other states, or none, still reach the callback with the
+            // parsed JSON; only a transport error turns it into null.
             if (wwwData.error != null)
             {
                 Debug.Log("数据请求错误 DailySignHistoryRequest");
                 jd = null;
             }
-            else if (state.ToString() == "1")
+            else
             {
-                Debug.Log("Success DailySignHistoryRequest");
+                jd = LitJson.JsonMapper.ToObject(wwwData.text);
+                if (jd.ContainsKey("state") && jd["state"].ToString() == "1")
+                {
+                    Debug.Log("Success DailySignHistoryRequest");
+                }
             }
         }
         if (RequestCallBack != null)

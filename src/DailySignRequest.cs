@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Singleton that performs the daily check-in with the stored token. Each call starts its own post.
-/// With no timer, the callback runs only once the server replies.
+/// Singleton that performs the daily check-in with the stored token. Each call starts its own post
+/// and calls back its own listener. With no timer, the callback runs only once the server replies.
 /// </summary>
 public class DailySignRequest : UnitySingleton<DailySignRequest>
 { 
@@ -27,6 +27,7 @@ public class DailySignRequest : UnitySingleton<DailySignRequest>
 
     IEnumerator HttpGet()
     {
+        RequestCallBackDelegate callBack = RequestCallBack;
         WWWForm form = new WWWForm();
         form.AddField("token", GlobalDataHandle.Token);
         WWW wwwData = new WWW(GlobalInfomationUtilClass.SignURL, form);
@@ -34,23 +35,25 @@ public class DailySignRequest : UnitySingleton<DailySignRequest>
         LitJson.JsonData jd = null;
         if (wwwData.isDone)
         {
-            jd = LitJson.JsonMapper.ToObject(wwwData.text);
-            // A state of "1" means the check-in succeeded. Other states still reach the callback,
-            // while a transport error gives null.
-            LitJson.JsonData state = jd["state"];
+            // A state of "1" means the check-in succeeded. Other states, or none, still reach the
+            // callback, while a transport error gives null.
             if (wwwData.error != null)
             {
                 Debug.Log("数据请求错误 DailySignRequest");
                 jd = null;
             }
-            else if (state.ToString() == "1")
+            else
             {
-                Debug.Log("Success DailySignRequest");
+                jd = LitJson.JsonMapper.ToObject(wwwData.text);
+                if (jd.ContainsKey("state") && jd["state"].ToString() == "1")
+                {
+                    Debug.Log("Success DailySignRequest");
+                }
             }
         }
-        if (RequestCallBack !=null)
+        if (callBack !=null)
         {  
-            RequestCallBack(jd);
+            callBack(jd);
         }
     }
 }

@@ -48,19 +48,19 @@ public class DriftAnimations : MonoBehaviour
         Vector3 position = base.transform.localPosition;
         if (position.x > this.targetPoint.x)
         {
-            position.x -= this.speed;
+            position.x = Math.Max(position.x - this.speed, this.targetPoint.x);
         }
         else if (position.x < this.targetPoint.x)
         {
-            position.x += this.speed;
+            position.x = Math.Min(position.x + this.speed, this.targetPoint.x);
         }
         if (position.y > this.targetPoint.y)
         {
-            position.y -= this.speed;
+            position.y = Math.Max(position.y - this.speed, this.targetPoint.y);
         }
         else if (position.y < this.targetPoint.y)
         {
-            position.y += this.speed;
+            position.y = Math.Min(position.y + this.speed, this.targetPoint.y);
         }
         if (position.x == this.targetPoint.x && position.y == this.targetPoint.y)
         {

@@ -21,17 +21,17 @@ public class GlobalInfomationUtilClass : MonoBehaviour
 
     private static string logingURL = GlobalInfomationUtilClass.baseUrl + "login";
 
-    private static string userDataURL = GlobalInfomationUtilClass.baseUrl + "/app/child/info";
+    private static string userDataURL = GlobalInfomationUtilClass.baseUrl + "app/child/info";
 
-    private static string homeworkURL = GlobalInfomationUtilClass.baseUrl + "/app/homework/daily";
+    private static string homeworkURL = GlobalInfomationUtilClass.baseUrl + "app/homework/daily";
 
-    private static string signURL = GlobalInfomationUtilClass.baseUrl + "/app/bonus_point/daily/gain";
+    private static string signURL = GlobalInfomationUtilClass.baseUrl + "app/bonus_point/daily/gain";
 
-    private static string signHistoryURL = GlobalInfomationUtilClass.baseUrl + "/app/bonus_point/daily/history";
+    private static string signHistoryURL = GlobalInfomationUtilClass.baseUrl + "app/bonus_point/daily/history";
 
-    private static string practiceMusicURL = GlobalInfomationUtilClass.baseUrl + "/app/bonus_point/practice/gain";
+    private static string practiceMusicURL = GlobalInfomationUtilClass.baseUrl + "app/bonus_point/practice/gain";
 
-    private static string homeworkUploadURL = GlobalInfomationUtilClass.baseUrl + "/app/homework/upload";
+    private static string homeworkUploadURL = GlobalInfomationUtilClass.baseUrl + "app/homework/upload";
 
     private static string checkVesionUrl = GlobalInfomationUtilClass.baseUrl + "upgrade";
 

@@ -44,13 +44,17 @@ public class HomeworeUploadRequest : UnitySingleton<HomeworeUploadRequest>
 
 	IEnumerator TimeOut()
 	{
-		// Seven seconds after start, the request is stopped if no response has arrived; inRequest
-		// is cleared either way.
+		// Seven seconds after start, the request is stopped and the caller gets null if no response
+		// has arrived; inRequest is cleared either way.
 		yield return new WaitForSeconds(7);
 		if(!requestBack)
 		{
 			ToastMessage.ShowMessage("请检查网络连接", "Canvas", 2000);
 			StopCoroutine(requestIenum);
+			if (RequestCallBack != null)
+			{
+				RequestCallBack(null);
+			}
 		}
 		
 		inRequest=false;
@@ -91,9 +95,7 @@ public class HomeworeUploadRequest : UnitySingleton<HomeworeUploadRequest>
 		{
 			requestBack = true;
 			Debug.Log("HomeworeUploadRequest back " + wwwData.text);
-			// The body is parsed before the error check, so a non-JSON error page throws here.
-			jd = JsonMapper.ToObject(wwwData.text);
-			JsonData state = jd["state"];
+			// The body is parsed only after the error check, so an error page gives null.
 			if (wwwData.error != null)
 			{
 				Debug.Log("数据请求错误 HomeworeUploadRequest");
@@ -101,9 +103,9 @@ public class HomeworeUploadRequest : UnitySingleton<HomeworeUploadRequest>
 			}
 			else
 			{
-				
+				jd = JsonMapper.ToObject(wwwData.text);
 
-				if (state.ToString() == "1")
+				if (jd.ContainsKey("state") && jd["state"].ToString() == "1")
 				{
 					Debug.Log("Success HomeworeUploadRequest");
 					// On state "1" the reply must carry progress and time as integers; they are

@@ -66,10 +66,6 @@ public class HomeworkUpdateRequest : UnitySingleton<HomeworkUpdateRequest>
 		if (wwwData.isDone)
 		{
 			requestBack = true;
-			// Parsed before the error check, so an unparsable error body throws instead of
-			// reaching the callback.
-			jd = JsonMapper.ToObject(wwwData.text);
-			JsonData state = jd["state"];
 			if (wwwData.error != null)
 			{
 				Debug.Log("数据请求错误 HomeUpdateRequest");
@@ -78,8 +74,8 @@ public class HomeworkUpdateRequest : UnitySingleton<HomeworkUpdateRequest>
 			}
 			else
 			{
-
-				if (state.ToString() == "1")
+				jd = JsonMapper.ToObject(wwwData.text);
+				if (jd.ContainsKey("state") && jd["state"].ToString() == "1")
 				{
 					Debug.Log("Success HomeUpdateRequest");
 				}

@@ -68,7 +68,6 @@ public class LKConfigRequest:UnitySingleton<LKConfigRequest>
 			Debug.Log("xxx "+wwwData.text);
 			// The raw response bytes are written to xxx.txt in persistentDataPath on every reply.
 			Tool.CreateFile(Application.persistentDataPath+"/xxx.txt",wwwData.bytes);
-			jd = JsonMapper.ToObject(wwwData.text);
 			
 			if (wwwData.error != null)
 			{
@@ -77,8 +76,9 @@ public class LKConfigRequest:UnitySingleton<LKConfigRequest>
 			}
 			else
 			{
-				// Config is rebuilt only when there is no transport error; callers still get the
-				// parsed data either way.
+				// The reply is parsed and the config rebuilt only when there is no transport error;
+				// callers get null otherwise.
+				jd = JsonMapper.ToObject(wwwData.text);
 				UpdateConfig(jd);
 			
 				Debug.Log("Success LKConfigRequest");

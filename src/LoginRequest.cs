@@ -17,8 +17,8 @@ public class LoginRequest : UnitySingleton<LoginRequest>
 	public event RequestCallBackDelegate RequestCallBack;
 
 	/// <summary>
-	/// Unlike most requests here, there is no inRequest guard, so repeated calls start parallel
-	/// requests.
+	/// Only one login runs at a time; inRequest is cleared when the reply is handled or when the
+	/// 7-second timer ends.
 	/// </summary>
 	public void Request(string name, string password, RequestCallBackDelegate listen=null)
 	{
@@ -26,6 +26,12 @@ public class LoginRequest : UnitySingleton<LoginRequest>
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
 			ToastMessage.ShowMessage("请检查网络连接", "Canvas", 2000);
+			return;
+		}
+
+		if (inRequest)
+		{
+			ToastMessage.ShowMessage("正在请求数据,请勿重复点击!", "Canvas", 2000);
 			return;
 		}
 
@@ -47,6 +53,10 @@ public class LoginRequest : UnitySingleton<LoginRequest>
 		{
 			ToastMessage.ShowMessage("请检查网络连接", "Canvas", 2000);
 			StopCoroutine(requestIenum);
+			if (RequestCallBack != null)
+			{
+				RequestCallBack(null);
+			}
 		}
 
 		inRequest=false;
@@ -67,8 +77,6 @@ public class LoginRequest : UnitySingleton<LoginRequest>
 		if (wwwData.isDone)
 		{
 			requestBack=true;
-			jd=JsonMapper.ToObject(wwwData.text);
-			JsonData result=jd["result"];
 			if(wwwData.error!=null)
 			{
 				
@@ -76,6 +84,8 @@ public class LoginRequest : UnitySingleton<LoginRequest>
 			}
 			else
 			{
+				jd=JsonMapper.ToObject(wwwData.text);
+				JsonData result=jd["result"];
 				// Success here is result "200", not state "1" as in the homework requests.
 				if(result.ToString()=="200")
 				{

@@ -20,8 +20,8 @@ public class MusicPracticeRequest : UnitySingleton<MusicPracticeRequest>
 			return;
 		}
 
-		// Replaces any earlier listener, so concurrent calls notify only the latest caller,
-		// possibly twice.
+		// Each post keeps the listener it was started with, so concurrent calls each notify their
+		// own caller.
 		RequestCallBack = listen;
 
 		StartCoroutine(HttpGet());
@@ -30,6 +30,7 @@ public class MusicPracticeRequest : UnitySingleton<MusicPracticeRequest>
 
 	IEnumerator HttpGet()
 	{
+		RequestCallBackDelegate callBack = RequestCallBack;
 		WWWForm form = new WWWForm();
 		
 		form.AddField("token", GlobalDataHandle.Token);
@@ -39,9 +40,7 @@ public class MusicPracticeRequest : UnitySingleton<MusicPracticeRequest>
 
 		if (wwwData.isDone)
 		{
-			// Parsed before the error check; on a transport error the callback gets null.
-			jd = JsonMapper.ToObject(wwwData.text);
-			JsonData state = jd["state"];
+			// Parsed only without a transport error; on one the callback gets null.
 			if (wwwData.error != null)
 			{
 				Debug.Log("数据请求错误 MusicPracticeRequest");
@@ -49,18 +48,18 @@ public class MusicPracticeRequest : UnitySingleton<MusicPracticeRequest>
 			}
 			else
 			{
-
+				jd = JsonMapper.ToObject(wwwData.text);
 			
-				if (state.ToString() == "1")
+				if (jd.ContainsKey("state") && jd["state"].ToString() == "1")
 				{
 					Debug.Log("Success MusicPracticeRequest");
 				}
 			}
 		}
 
-		if (RequestCallBack != null)
+		if (callBack != null)
 		{
-			RequestCallBack(jd);
+			callBack(jd);
 		}
 	}
 }

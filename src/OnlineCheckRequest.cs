@@ -44,7 +44,8 @@ public class OnlineCheckRequest : UnitySingleton<OnlineCheckRequest>
 	
 	
 	/// <summary>
-	/// Unlike the other timeouts, this one shows no toast when it stops the request.
+	/// Unlike the other timeouts, this one shows no toast when it stops the request; the caller
+	/// gets null.
 	/// </summary>
 	IEnumerator TimeOut()
 	{
@@ -52,6 +53,10 @@ public class OnlineCheckRequest : UnitySingleton<OnlineCheckRequest>
 		if (!requestBack)
 		{
 			StopCoroutine(requestIenum);
+			if (RequestCallBack != null)
+			{
+				RequestCallBack(null);
+			}
 		}
 		
 		inRequest=false;
@@ -72,8 +77,6 @@ public class OnlineCheckRequest : UnitySingleton<OnlineCheckRequest>
 		if (wwwData.isDone)
 		{
 			requestBack=true;
-			jd=JsonMapper.ToObject(wwwData.text);
-			JsonData result=jd["result"];
 			if(wwwData.error!=null)
 			{
 				
@@ -81,6 +84,8 @@ public class OnlineCheckRequest : UnitySingleton<OnlineCheckRequest>
 			}
 			else
 			{
+				jd=JsonMapper.ToObject(wwwData.text);
+				JsonData result=jd["result"];
 				if(result.ToString()=="200")
 				{
 					

@@ -22,7 +22,8 @@ public class RegisterRequest : UnitySingleton<RegisterRequest>
 
 	bool inRequest=false;
 	/// <summary>
-	/// No inRequest guard; repeated taps start overlapping registrations.
+	/// Only one registration runs at a time; inRequest is cleared when the reply is handled or when
+	/// the 7-second timer ends.
 	/// </summary>
 	public void Request(string phone, string authCode,string code,RequestCallBackDelegate listen = null)
 	{
@@ -30,6 +31,12 @@ public class RegisterRequest : UnitySingleton<RegisterRequest>
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
 			ToastMessage.ShowMessage("请检查网络连接", "Canvas", 2000);
+			return;
+		}
+		
+		if (inRequest)
+		{
+			ToastMessage.ShowMessage("正在请求数据,请勿重复点击!", "Canvas", 2000);
 			return;
 		}
 		
@@ -44,7 +51,8 @@ public class RegisterRequest : UnitySingleton<RegisterRequest>
 	}
 
 	/// <summary>
-	/// Seven seconds without a reply stops the request and shows a network toast.
+	/// Seven seconds without a reply stops the request, shows a network toast and calls back with
+	/// null.
 	/// </summary>
 	IEnumerator TimeOut()
 	{
@@ -53,6 +61,10 @@ public class RegisterRequest : UnitySingleton<RegisterRequest>
 		{
 			ToastMessage.ShowMessage("请检查网络连接", "Canvas", 2000);
 			StopCoroutine(requestIenum);
+			if (RequestCallBack != null)
+			{
+				RequestCallBack(null);
+			}
 		}
 		
 		inRequest=false;
@@ -74,8 +86,6 @@ public class RegisterRequest : UnitySingleton<RegisterRequest>
 		if (wwwData.isDone)
 		{
 			requestBack=true;
-			jd=JsonMapper.ToObject(wwwData.text);
-			JsonData result=jd["result"];
 			if(wwwData.error!=null)
 			{
 				
@@ -83,6 +93,8 @@ public class RegisterRequest : UnitySingleton<RegisterRequest>
 			}
 			else
 			{
+				jd=JsonMapper.ToObject(wwwData.text);
+				JsonData result=jd["result"];
 				// Result "200" means registered; token and sign are taken from the same reply.
 				if(result.ToString()=="200")
 				{

@@ -69,10 +69,6 @@ public class UserInfoRequest : UnitySingleton<UserInfoRequest>
 		if (wwwData.isDone)
 		{
 			requestBack = true;
-			// Parsed before checking the error, so a non-JSON error body throws before the
-			// callback.
-			jd = JsonMapper.ToObject(wwwData.text);
-			JsonData state = jd["state"];
 			if (wwwData.error != null)
 			{
 				Debug.Log("数据请求错误 UserInfoRequest");
@@ -81,9 +77,9 @@ public class UserInfoRequest : UnitySingleton<UserInfoRequest>
 			}
 			else
 			{
+				jd = JsonMapper.ToObject(wwwData.text);
 				
-				
-				if (state.ToString() == "1")
+				if (jd.ContainsKey("state") && jd["state"].ToString() == "1")
 				{
 					Debug.Log("Success UserInfoRequest");
 				}

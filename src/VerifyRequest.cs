@@ -70,9 +70,7 @@ public class VerifyRequest : UnitySingleton<VerifyRequest>
 
 			requestBack=true;
 			Debug.Log("xxx "+wwwData.text);
-			// Parsed before the error check; a non-JSON error page throws here.
-			jd=JsonMapper.ToObject(wwwData.text);
-			JsonData result=jd["result"];
+			// Parsed only after the error check, so an error page is not read.
 			if(wwwData.error!=null)
 			{
 
@@ -83,6 +81,8 @@ public class VerifyRequest : UnitySingleton<VerifyRequest>
 			}
 			else
 			{
+				jd=JsonMapper.ToObject(wwwData.text);
+				JsonData result=jd["result"];
 				// Only result "200" shows the success toast; other results pass silently to the
 				// callback.
 				if(result.ToString()=="200")

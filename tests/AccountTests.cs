@@ -333,11 +333,56 @@ public class AccountTests
             Player.Click("RegisterOpenBtn");
             Player.Click("Reg_CodeBtn");
             Assert.True(Toast("正在请求数据,请勿重复点击!"));
+            Player.Type("AuthCodeInput", "ANY");
+            Player.Type("CodeInput", "1234");
+            Player.Click("RegisterBtn");
+            Assert.False(Host.Find("RegisterBtn").GetComponent<Button>().enabled);
             Player.Run(7f);
             Assert.True(Toast("请检查网络连接"));
             Player.Run(2.1f);
+            Assert.True(Host.Find("RegisterBtn").GetComponent<Button>().enabled);
             Player.Click("Reg_CodeBtn");
             Assert.False(Toast("正在请求数据,请勿重复点击!"));
+        }
+    }
+
+    /// <summary>An error page reaches every request's caller as null, and a reply without a state
+    /// field still reaches the callers of the requests that look for one.</summary>
+    [Fact]
+    public void AnErrorPageReachesEveryCallerAsNullAndAReplyWithoutAStateStillCallsBack()
+    {
+        Player.Fresh();
+        Engine.LoadScene("SignScene");
+        string mp3 = Path.Combine(Engine.DataFolder, "take.mp3");
+        File.WriteAllBytes(mp3, new byte[] { 1 });
+        Action<Action<JsonData>>[] stateCalls =
+        {
+            cb => UnitySingleton<UserInfoRequest>.Instance.Request(d => cb(d)),
+            cb => UnitySingleton<HomeworkUpdateRequest>.Instance.Request(d => cb(d)),
+            cb => UnitySingleton<HomeworeUploadRequest>.Instance.Request(1, "ok", 80, mp3, d => cb(d)),
+            cb => UnitySingleton<DailySignRequest>.Instance.Request(d => cb(d)),
+            cb => UnitySingleton<DailySignHistoryRequest>.Instance.Request(2026, 12, d => cb(d)),
+            cb => UnitySingleton<MusicPracticeRequest>.Instance.Request(d => cb(d)),
+        };
+        Action<Action<JsonData>>[] resultCalls =
+        {
+            cb => UnitySingleton<CheckVesionRequest>.Instance.Request("android", "official", 1, d => cb(d)),
+            cb => UnitySingleton<VerifyRequest>.Instance.Request(Phone, d => cb(d)),
+            cb => UnitySingleton<LoginRequest>.Instance.Request(Phone, "1234", d => cb(d)),
+            cb => UnitySingleton<AutoLoginRequest>.Instance.Request(Phone, "token", d => cb(d)),
+            cb => UnitySingleton<RegisterRequest>.Instance.Request(Phone, "ANY", "1234", d => cb(d)),
+            cb => UnitySingleton<OnlineCheckRequest>.Instance.Request(Phone, "sign", d => cb(d)),
+            cb => UnitySingleton<LKConfigRequest>.Instance.Request(d => cb(d)),
+            cb => UnitySingleton<CourseUpdateRequest>.Instance.Request(1, 0, d => cb(d)),
+        };
+        using (TestServer.Answering("500 Internal Server Error", "<html>error</html>"))
+        {
+            foreach (Action<Action<JsonData>> call in stateCalls) Assert.Null(Call(call));
+            foreach (Action<Action<JsonData>> call in resultCalls) Assert.Null(Call(call));
+        }
+        using (TestServer.Answering("200 OK", "{}"))
+        {
+            foreach (Action<Action<JsonData>> call in stateCalls) Assert.NotNull(Call(call));
         }
     }
 }

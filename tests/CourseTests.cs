@@ -141,7 +141,8 @@ public class CourseTests
     }
 
     /// <summary>Error paths of the lookup and the download: a download pressed with the network gone
-    /// fails with its toast, and a lookup after an answered one still times out.</summary>
+    /// fails with its toast, and a lookup after an answered one, or after one that a cancelled
+    /// download stopped, still times out.</summary>
     [Fact]
     public void ADownloadWithTheNetworkGoneFailsAndALaterLookupThatNeverAnswersTimesOut()
     {
@@ -157,6 +158,8 @@ public class CourseTests
             Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             using (TestServer.Silent())
             {
+                Player.Click("Course1");
+                UnitySingleton<CourseUpdateRequest>.Instance.StopDownFile();
                 Player.Click("Course1");
                 Player.Run(7.5f);
                 Assert.Equal(new[] { "请检查网络连接" }, Host.Toasts());

@@ -3,7 +3,9 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using StubServer;
 using UnityEngine;
 using UnityEngine.Driver;
@@ -91,6 +93,36 @@ sealed class TestServer : IDisposable
         silent.Start();
         ProxyAddress(((IPEndPoint)silent.LocalEndpoint).Port);
         return silent;
+    }
+
+    /// <summary>A listener that answers every request with the given status and body, with the app's proxy pointed at it.</summary>
+    public static TcpListener Answering(string status, string body)
+    {
+        TcpListener listener = Silent();
+        Task.Run(() =>
+        {
+            try
+            {
+                while (true)
+                {
+                    using (TcpClient client = listener.AcceptTcpClient())
+                    {
+                        NetworkStream stream = client.GetStream();
+                        string head = "";
+                        int b;
+                        while (!head.EndsWith("\r\n\r\n") && (b = stream.ReadByte()) >= 0) head += (char)b;
+                        Match length = Regex.Match(head, @"Content-Length: *(\d+)", RegexOptions.IgnoreCase);
+                        if (length.Success) stream.ReadExactly(new byte[int.Parse(length.Groups[1].Value)]);
+                        byte[] reply = Encoding.UTF8.GetBytes("HTTP/1.1 " + status + "\r\nContent-Length: " + Encoding.UTF8.GetByteCount(body) + "\r\nConnection: close\r\n\r\n" + body);
+                        stream.Write(reply, 0, reply.Length);
+                    }
+                }
+            }
+            catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
+            {
+            }
+        });
+        return listener;
     }
 
     /// <summary>The latest text code the server "sent" to the phone.</summary>

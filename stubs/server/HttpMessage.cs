@@ -1,5 +1,5 @@
 // Stand-in for the app's server (a replacement written from the app's scripts, not the real server).
-// Minimal HTTP/1.1: one request per connection, target in proxy form ("POST http://host:80//app/x
+// Minimal HTTP/1.1: one request per connection, target in proxy form ("POST http://host:80/app/x
 // HTTP/1.1") or origin form ("/app/x"), Content-Length body, url-encoded or multipart form.
 using System;
 using System.Collections.Generic;
