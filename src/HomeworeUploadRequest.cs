@@ -79,8 +79,8 @@ public class HomeworeUploadRequest : UnitySingleton<HomeworeUploadRequest>
 		form.AddField("msg", msg);
 		form.AddField("score", score);
 
-		// The whole file is read into memory before posting; a missing path throws here and the
-		// coroutine ends without calling back.
+		// The whole file is read into memory before posting; a missing path throws here, the
+		// coroutine ends and the timer calls back with null.
 		FileStream sw = new FileStream(mp3, FileMode.Open);
 		byte[] mp3Byte = new byte[sw.Length];
 		sw.Read(mp3Byte, 0, mp3Byte.Length);
