@@ -118,7 +118,7 @@ sealed class TestServer : IDisposable
                     }
                 }
             }
-            catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
+            catch (Exception e) when (e is IOException || e is SocketException || e is ObjectDisposedException)
             {
             }
         });
