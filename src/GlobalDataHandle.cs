@@ -40,11 +40,11 @@ public static class GlobalDataHandle
     {
         get
         {
-            return GlobalDataHandle.token;
+            return token;
         }
         set
         {
-            GlobalDataHandle.token = value;
+            token = value;
         }
     }
 
@@ -52,11 +52,11 @@ public static class GlobalDataHandle
     {
         get
         {
-            return GlobalDataHandle.sign;
+            return sign;
         }
         set
         {
-            GlobalDataHandle.sign = value;
+            sign = value;
         }
     }
 
@@ -64,11 +64,11 @@ public static class GlobalDataHandle
     {
         get
         {
-            return GlobalDataHandle.online;
+            return online;
         }
         set
         {
-            GlobalDataHandle.online = value;
+            online = value;
         }
     }
 
@@ -76,11 +76,11 @@ public static class GlobalDataHandle
     {
         get
         {
-            return GlobalDataHandle.outline;
+            return outline;
         }
         set
         {
-            GlobalDataHandle.outline = value;
+            outline = value;
         }
     }
 
@@ -88,11 +88,11 @@ public static class GlobalDataHandle
     {
         get
         {
-            if (GlobalDataHandle.userPreferenceUtil == null)
+            if (userPreferenceUtil == null)
             {
-                GlobalDataHandle.userPreferenceUtil = new UserPreferenceUtil();
+                userPreferenceUtil = new UserPreferenceUtil();
             }
-            return GlobalDataHandle.userPreferenceUtil;
+            return userPreferenceUtil;
         }
     }
 
@@ -100,11 +100,11 @@ public static class GlobalDataHandle
     {
         get
         {
-            return GlobalDataHandle.curChoiceCourse;
+            return curChoiceCourse;
         }
         set
         {
-            GlobalDataHandle.curChoiceCourse = value;
+            curChoiceCourse = value;
         }
     }
 
@@ -112,11 +112,11 @@ public static class GlobalDataHandle
     {
         get
         {
-            return GlobalDataHandle.curBook;
+            return curBook;
         }
         set
         {
-            GlobalDataHandle.curBook = value;
+            curBook = value;
         }
     }
 
@@ -124,11 +124,11 @@ public static class GlobalDataHandle
     {
         get
         {
-            return GlobalDataHandle.curDiffcultID;
+            return curDiffcultID;
         }
         set
         {
-            GlobalDataHandle.curDiffcultID = value;
+            curDiffcultID = value;
         }
     }
 
@@ -136,11 +136,11 @@ public static class GlobalDataHandle
     {
         get
         {
-            return GlobalDataHandle.curMusicIndex;
+            return curMusicIndex;
         }
         set
         {
-            GlobalDataHandle.curMusicIndex = value;
+            curMusicIndex = value;
         }
     }
 
@@ -148,11 +148,11 @@ public static class GlobalDataHandle
     {
         get
         {
-            return GlobalDataHandle.connectType;
+            return connectType;
         }
         set
         {
-            GlobalDataHandle.connectType = value;
+            connectType = value;
         }
     }
 
@@ -160,28 +160,28 @@ public static class GlobalDataHandle
     {
         get
         {
-            if (GlobalDataHandle.musicNotice == null)
+            if (musicNotice == null)
             {
-                GlobalDataHandle.musicNotice = new MusicNotice();
-                GlobalDataHandle.musicNotice.type = PRATICE_TYPE.NORMAL;
-                GlobalDataHandle.musicNotice.book = GlobalDataHandle.curBook;
-                GlobalDataHandle.musicNotice.course = GlobalDataHandle.curChoiceCourse;
-                GlobalDataHandle.musicNotice.index = GlobalDataHandle.curMusicIndex;
+                musicNotice = new MusicNotice();
+                musicNotice.type = PRATICE_TYPE.NORMAL;
+                musicNotice.book = curBook;
+                musicNotice.course = curChoiceCourse;
+                musicNotice.index = curMusicIndex;
             }
-            return GlobalDataHandle.musicNotice;
+            return musicNotice;
         }
         set
         {
-            GlobalDataHandle.musicNotice = value;
+            musicNotice = value;
         }
     }
 
     public static void LoginOutReSetData()
     {
-        GlobalDataHandle.curBook = 1;
-        GlobalDataHandle.curMusicIndex = 0;
-        GlobalDataHandle.curDiffcultID = 0;
-        GlobalDataHandle.curChoiceCourse = 1;
+        curBook = 1;
+        curMusicIndex = 0;
+        curDiffcultID = 0;
+        curChoiceCourse = 1;
         ScrollBgController.initPos = false;
         CourseController.needGotoMyPos = false;
     }
@@ -190,11 +190,11 @@ public static class GlobalDataHandle
     {
         get
         {
-            return GlobalDataHandle.userName;
+            return userName;
         }
         set
         {
-            GlobalDataHandle.userName = value;
+            userName = value;
         }
     }
 
@@ -202,11 +202,11 @@ public static class GlobalDataHandle
     {
         get
         {
-            return GlobalDataHandle.userClass;
+            return userClass;
         }
         set
         {
-            GlobalDataHandle.userClass = value;
+            userClass = value;
         }
     }
 
@@ -238,18 +238,18 @@ public static class GlobalDataHandle
 
     public static int GetVesion()
     {
-        return GlobalDataHandle.vesion;
+        return vesion;
     }
 
     public static LKConfig MyConfig
     {
         get
         {
-            return GlobalDataHandle.lkConfig;
+            return lkConfig;
         }
         set
         {
-            GlobalDataHandle.lkConfig = value;
+            lkConfig = value;
         }
     }
 
@@ -257,11 +257,11 @@ public static class GlobalDataHandle
     {
         get
         {
-            return GlobalDataHandle.showVersion;
+            return showVersion;
         }
         set
         {
-            GlobalDataHandle.showVersion = value;
+            showVersion = value;
         }
     }
 }

@@ -10,48 +10,41 @@ public class GlobalInfomationUtilClass : MonoBehaviour
 
     private static string updatePort = "80";
 
-    private static string baseUrl = string.Concat(new string[]
-    {
-        "http://",
-        GlobalInfomationUtilClass.dns,
-        ":",
-        GlobalInfomationUtilClass.port,
-        "/"
-    });
+    private static string baseUrl = "http://" + dns + ":" + port + "/";
 
-    private static string logingURL = GlobalInfomationUtilClass.baseUrl + "login";
+    private static string logingURL = baseUrl + "login";
 
-    private static string userDataURL = GlobalInfomationUtilClass.baseUrl + "app/child/info";
+    private static string userDataURL = baseUrl + "app/child/info";
 
-    private static string homeworkURL = GlobalInfomationUtilClass.baseUrl + "app/homework/daily";
+    private static string homeworkURL = baseUrl + "app/homework/daily";
 
-    private static string signURL = GlobalInfomationUtilClass.baseUrl + "app/bonus_point/daily/gain";
+    private static string signURL = baseUrl + "app/bonus_point/daily/gain";
 
-    private static string signHistoryURL = GlobalInfomationUtilClass.baseUrl + "app/bonus_point/daily/history";
+    private static string signHistoryURL = baseUrl + "app/bonus_point/daily/history";
 
-    private static string practiceMusicURL = GlobalInfomationUtilClass.baseUrl + "app/bonus_point/practice/gain";
+    private static string practiceMusicURL = baseUrl + "app/bonus_point/practice/gain";
 
-    private static string homeworkUploadURL = GlobalInfomationUtilClass.baseUrl + "app/homework/upload";
+    private static string homeworkUploadURL = baseUrl + "app/homework/upload";
 
-    private static string checkVesionUrl = GlobalInfomationUtilClass.baseUrl + "upgrade";
+    private static string checkVesionUrl = baseUrl + "upgrade";
 
-    private static string lkConfigUrl = GlobalInfomationUtilClass.baseUrl + "book";
+    private static string lkConfigUrl = baseUrl + "book";
 
-    private static string courseUpdateUrl = GlobalInfomationUtilClass.baseUrl + "song";
+    private static string courseUpdateUrl = baseUrl + "song";
 
-    private static string verifyUrl = GlobalInfomationUtilClass.baseUrl + "verify";
+    private static string verifyUrl = baseUrl + "verify";
 
-    private static string autoLoginUrl = GlobalInfomationUtilClass.baseUrl + "auto-login";
+    private static string autoLoginUrl = baseUrl + "auto-login";
 
-    private static string onlineUrl = GlobalInfomationUtilClass.baseUrl + "online";
+    private static string onlineUrl = baseUrl + "online";
 
-    private static string registerUrl = GlobalInfomationUtilClass.baseUrl + "register";
+    private static string registerUrl = baseUrl + "register";
 
     public static string LogingURL
     {
         get
         {
-            return GlobalInfomationUtilClass.logingURL;
+            return logingURL;
         }
     }
 
@@ -59,7 +52,7 @@ public class GlobalInfomationUtilClass : MonoBehaviour
     {
         get
         {
-            return GlobalInfomationUtilClass.userDataURL;
+            return userDataURL;
         }
     }
 
@@ -67,7 +60,7 @@ public class GlobalInfomationUtilClass : MonoBehaviour
     {
         get
         {
-            return GlobalInfomationUtilClass.homeworkURL;
+            return homeworkURL;
         }
     }
 
@@ -75,7 +68,7 @@ public class GlobalInfomationUtilClass : MonoBehaviour
     {
         get
         {
-            return GlobalInfomationUtilClass.signURL;
+            return signURL;
         }
     }
 
@@ -83,7 +76,7 @@ public class GlobalInfomationUtilClass : MonoBehaviour
     {
         get
         {
-            return GlobalInfomationUtilClass.signHistoryURL;
+            return signHistoryURL;
         }
     }
 
@@ -91,7 +84,7 @@ public class GlobalInfomationUtilClass : MonoBehaviour
     {
         get
         {
-            return GlobalInfomationUtilClass.practiceMusicURL;
+            return practiceMusicURL;
         }
     }
 
@@ -99,7 +92,7 @@ public class GlobalInfomationUtilClass : MonoBehaviour
     {
         get
         {
-            return GlobalInfomationUtilClass.homeworkUploadURL;
+            return homeworkUploadURL;
         }
     }
 
@@ -107,7 +100,7 @@ public class GlobalInfomationUtilClass : MonoBehaviour
     {
         get
         {
-            return GlobalInfomationUtilClass.checkVesionUrl;
+            return checkVesionUrl;
         }
     }
 
@@ -115,7 +108,7 @@ public class GlobalInfomationUtilClass : MonoBehaviour
     {
         get
         {
-            return GlobalInfomationUtilClass.lkConfigUrl;
+            return lkConfigUrl;
         }
     }
 
@@ -123,7 +116,7 @@ public class GlobalInfomationUtilClass : MonoBehaviour
     {
         get
         {
-            return GlobalInfomationUtilClass.courseUpdateUrl;
+            return courseUpdateUrl;
         }
     }
 
@@ -131,7 +124,7 @@ public class GlobalInfomationUtilClass : MonoBehaviour
     {
         get
         {
-            return GlobalInfomationUtilClass.verifyUrl;
+            return verifyUrl;
         }
     }
 
@@ -139,7 +132,7 @@ public class GlobalInfomationUtilClass : MonoBehaviour
     {
         get
         {
-            return GlobalInfomationUtilClass.autoLoginUrl;
+            return autoLoginUrl;
         }
     }
 
@@ -147,7 +140,7 @@ public class GlobalInfomationUtilClass : MonoBehaviour
     {
         get
         {
-            return GlobalInfomationUtilClass.onlineUrl;
+            return onlineUrl;
         }
     }
 
@@ -155,7 +148,7 @@ public class GlobalInfomationUtilClass : MonoBehaviour
     {
         get
         {
-            return GlobalInfomationUtilClass.registerUrl;
+            return registerUrl;
         }
     }
 }
