@@ -27,11 +27,11 @@ public class CommonInformation : MonoBehaviour
     static CommonInformation()
     {
         GameObject obj = new GameObject("CommonInformation");
-        UnityEngine.Object.DontDestroyOnLoad(obj);
-        CommonInformation.Instance = obj.AddComponent<CommonInformation>();
+        DontDestroyOnLoad(obj);
+        Instance = obj.AddComponent<CommonInformation>();
     }
 
-    public event CommonInformation.EnterForegroundDelegate EnterForegroundEvent;
+    public event EnterForegroundDelegate EnterForegroundEvent;
 
     public void EnterForeground()
     {
@@ -46,7 +46,7 @@ public class CommonInformation : MonoBehaviour
         if (Application.platform == RuntimePlatform.Android)
         {
             AndroidJavaObject androidJavaObject = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
-            androidJavaObject.Call("createbleConnection", new object[0]);
+            androidJavaObject.Call("createbleConnection");
         }
         else if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
@@ -59,12 +59,8 @@ public class CommonInformation : MonoBehaviour
         this.blueTag = text;
         if (Application.platform == RuntimePlatform.Android)
         {
-            AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
-            androidJavaObject.Call("connected", new object[]
-            {
-                text
-            });
+            AndroidJavaObject androidJavaObject = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
+            androidJavaObject.Call("connected", text);
         }
         else if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
@@ -72,7 +68,7 @@ public class CommonInformation : MonoBehaviour
         }
     }
 
-    public event CommonInformation.GetBlueStatusDelegate GetBlueStatusEvent;
+    public event GetBlueStatusDelegate GetBlueStatusEvent;
 
     public void GetBlueStatus(string msg)
     {
@@ -87,15 +83,15 @@ public class CommonInformation : MonoBehaviour
         }
     }
 
-    public event CommonInformation.ConnectStateChangeDelegate ConnectStateChange;
+    public event ConnectStateChangeDelegate ConnectStateChange;
 
     public void BleCloseLitener(string msg)
     {
         Debug.Log(msg);
         ToastMessage.ShowMessage(msg, "Canvas", 2000);
-        if (GlobalDataHandle.ConnectType == CommonInformation.ConnectType.BLUETOOTH)
+        if (GlobalDataHandle.ConnectType == ConnectType.BLUETOOTH)
         {
-            GlobalDataHandle.ConnectType = CommonInformation.ConnectType.NONE;
+            GlobalDataHandle.ConnectType = ConnectType.NONE;
         }
         if (this.ConnectStateChange != null)
         {
@@ -103,7 +99,7 @@ public class CommonInformation : MonoBehaviour
         }
     }
 
-    public event CommonInformation.BleSearchFailDelegate BleSearchFailEvent;
+    public event BleSearchFailDelegate BleSearchFailEvent;
 
     public void BleSearchFail(string msg)
     {
@@ -113,7 +109,7 @@ public class CommonInformation : MonoBehaviour
         }
     }
 
-    public event CommonInformation.BleSearchResultDelegate BleSearchResultEvent;
+    public event BleSearchResultDelegate BleSearchResultEvent;
 
     public void BleSearchResult(string msg)
     {
@@ -129,11 +125,11 @@ public class CommonInformation : MonoBehaviour
         if (msg == "true")
         {
             ToastMessage.ShowMessage("蓝牙设备连接成功", "Canvas", 2000);
-            GlobalDataHandle.ConnectType = CommonInformation.ConnectType.BLUETOOTH;
+            GlobalDataHandle.ConnectType = ConnectType.BLUETOOTH;
         }
-        else if (GlobalDataHandle.ConnectType == CommonInformation.ConnectType.BLUETOOTH)
+        else if (GlobalDataHandle.ConnectType == ConnectType.BLUETOOTH)
         {
-            GlobalDataHandle.ConnectType = CommonInformation.ConnectType.NONE;
+            GlobalDataHandle.ConnectType = ConnectType.NONE;
         }
         if (this.ConnectStateChange != null)
         {
@@ -145,9 +141,8 @@ public class CommonInformation : MonoBehaviour
     {
         if (Application.platform == RuntimePlatform.Android)
         {
-            AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
-            androidJavaObject.Call("CloseConnect", new object[0]);
+            AndroidJavaObject androidJavaObject = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
+            androidJavaObject.Call("CloseConnect");
         }
         else if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
@@ -159,19 +154,18 @@ public class CommonInformation : MonoBehaviour
     {
         if (Application.platform == RuntimePlatform.Android)
         {
-            AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
-            androidJavaObject.Call("createusbConnection", new object[0]);
+            AndroidJavaObject androidJavaObject = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
+            androidJavaObject.Call("createusbConnection");
         }
     }
 
     public void UsbJoin()
     {
-        if (GlobalDataHandle.ConnectType == CommonInformation.ConnectType.NONE)
+        if (GlobalDataHandle.ConnectType == ConnectType.NONE)
         {
             this.ConnectUsb();
         }
-        else if (GlobalDataHandle.ConnectType == CommonInformation.ConnectType.BLUETOOTH)
+        else if (GlobalDataHandle.ConnectType == ConnectType.BLUETOOTH)
         {
             this.CloseBleConnect();
             this.ConnectUsb();
@@ -183,11 +177,11 @@ public class CommonInformation : MonoBehaviour
         if (msg == "true")
         {
             ToastMessage.ShowMessage("USB设备连接成功", "Canvas", 2000);
-            GlobalDataHandle.ConnectType = CommonInformation.ConnectType.USB;
+            GlobalDataHandle.ConnectType = ConnectType.USB;
         }
-        else if (GlobalDataHandle.ConnectType == CommonInformation.ConnectType.USB)
+        else if (GlobalDataHandle.ConnectType == ConnectType.USB)
         {
-            GlobalDataHandle.ConnectType = CommonInformation.ConnectType.NONE;
+            GlobalDataHandle.ConnectType = ConnectType.NONE;
         }
         if (this.ConnectStateChange != null)
         {
@@ -199,9 +193,9 @@ public class CommonInformation : MonoBehaviour
     {
         Debug.Log(msg);
         ToastMessage.ShowMessage(msg, "Canvas", 2000);
-        if (GlobalDataHandle.ConnectType == CommonInformation.ConnectType.USB)
+        if (GlobalDataHandle.ConnectType == ConnectType.USB)
         {
-            GlobalDataHandle.ConnectType = CommonInformation.ConnectType.NONE;
+            GlobalDataHandle.ConnectType = ConnectType.NONE;
         }
         if (this.ConnectStateChange != null)
         {
@@ -209,12 +203,12 @@ public class CommonInformation : MonoBehaviour
         }
     }
 
-    public event CommonInformation.GetKeyboardMessageDelegate GetKeyboardMessageEvent;
+    public event GetKeyboardMessageDelegate GetKeyboardMessageEvent;
 
     public void GetKeyboardMessage(string msg)
     {
         Debug.Log(msg);
-        if (GlobalDataHandle.ConnectType == CommonInformation.ConnectType.NONE)
+        if (GlobalDataHandle.ConnectType == ConnectType.NONE)
         {
             this.BleConnectListener("true");
         }
@@ -246,18 +240,18 @@ public class CommonInformation : MonoBehaviour
         if (msg == "true")
         {
             ToastMessage.ShowMessage("midi设备连接成功", "Canvas", 2000);
-            if (GlobalDataHandle.ConnectType == CommonInformation.ConnectType.BLUETOOTH)
+            if (GlobalDataHandle.ConnectType == ConnectType.BLUETOOTH)
             {
                 this.CloseBleConnect();
             }
-            GlobalDataHandle.ConnectType = CommonInformation.ConnectType.MIDI;
+            GlobalDataHandle.ConnectType = ConnectType.MIDI;
         }
         else
         {
             ToastMessage.ShowMessage("断开midi连接", "Canvas", 2000);
-            if (GlobalDataHandle.ConnectType == CommonInformation.ConnectType.MIDI)
+            if (GlobalDataHandle.ConnectType == ConnectType.MIDI)
             {
-                GlobalDataHandle.ConnectType = CommonInformation.ConnectType.NONE;
+                GlobalDataHandle.ConnectType = ConnectType.NONE;
             }
         }
         if (this.ConnectStateChange != null)
@@ -277,7 +271,7 @@ public class CommonInformation : MonoBehaviour
     {
         public int size;
 
-        public List<CommonInformation.BlueInfo> list;
+        public List<BlueInfo> list;
     }
 
     public delegate void BleSearchFailDelegate();
