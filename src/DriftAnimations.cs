@@ -25,7 +25,7 @@ public class DriftAnimations : MonoBehaviour
         {
             this.getTargetPoint();
             this.moveIng = true;
-            base.Invoke("updatePosition", 0.1f);
+            Invoke("updatePosition", 0.1f);
         }
     }
 
@@ -34,18 +34,18 @@ public class DriftAnimations : MonoBehaviour
         int x = UnityEngine.Random.Range(-this.RangeX, this.RangeX);
         int y = UnityEngine.Random.Range(-this.RangeY, this.RangeY);
         this.targetPoint = this.myPoint;
-        this.targetPoint.x = this.targetPoint.x + (float)x;
-        this.targetPoint.y = this.targetPoint.y + (float)y;
+        this.targetPoint.x = this.targetPoint.x + x;
+        this.targetPoint.y = this.targetPoint.y + y;
     }
 
     private void Awake()
     {
-        this.myPoint = base.transform.localPosition;
+        this.myPoint = transform.localPosition;
     }
 
     private void updatePosition()
     {
-        Vector3 position = base.transform.localPosition;
+        Vector3 position = transform.localPosition;
         if (position.x > this.targetPoint.x)
         {
             position.x = Math.Max(position.x - this.speed, this.targetPoint.x);
@@ -68,8 +68,8 @@ public class DriftAnimations : MonoBehaviour
         }
         else
         {
-            base.transform.localPosition = position;
-            base.Invoke("updatePosition", 0.1f);
+            transform.localPosition = position;
+            Invoke("updatePosition", 0.1f);
         }
     }
 }
