@@ -19,8 +19,7 @@ public class Gradient : BaseMeshEffect
         }
         List<UIVertex> list = new List<UIVertex>();
         vh.GetUIVertexStream(list);
-        int count = list.Count;
-        this.ApplyGradient(list, 0, count);
+        this.ApplyGradient(list, 0, list.Count);
         vh.Clear();
         vh.AddUIVertexTriangleStream(list);
     }
@@ -31,25 +30,25 @@ public class Gradient : BaseMeshEffect
         {
             return;
         }
-        float y = vertexList[0].position.y;
-        float num = vertexList[0].position.y;
+        float bottomY = vertexList[0].position.y;
+        float topY = vertexList[0].position.y;
         for (int i = start; i < end; i++)
         {
             float y2 = vertexList[i].position.y;
-            if (y2 > num)
+            if (y2 > topY)
             {
-                num = y2;
+                topY = y2;
             }
-            else if (y2 < y)
+            else if (y2 < bottomY)
             {
-                y = y2;
+                bottomY = y2;
             }
         }
-        float num2 = num - y;
+        float height = topY - bottomY;
         for (int j = start; j < end; j++)
         {
             UIVertex value = vertexList[j];
-            value.color = Color32.Lerp(this.bottomColor, this.topColor, (value.position.y - y) / num2);
+            value.color = Color32.Lerp(this.bottomColor, this.topColor, (value.position.y - bottomY) / height);
             vertexList[j] = value;
         }
     }
