@@ -69,7 +69,7 @@ public class WelcomeSceneUIController : UIManager {
 		if (Application.platform == RuntimePlatform.Android) {
 			// The handler must be removed in OnDestroy with the same method, or the singleton
 			// event keeps a reference to this destroyed controller.
-			AndroidReturnEvent.Instance.DoubleClickEvent += new AndroidReturnEvent.DoubleClickDelegate(AndroidDoubleClick);
+			AndroidReturnEvent.Instance.DoubleClickEvent += AndroidDoubleClick;
 		}
 
         LoginPanl.SetActive(true);
@@ -84,7 +84,7 @@ public class WelcomeSceneUIController : UIManager {
 	}
 	void OnDestroy(){
 		if (Application.platform == RuntimePlatform.Android) {
-			AndroidReturnEvent.Instance.DoubleClickEvent -= new AndroidReturnEvent.DoubleClickDelegate(AndroidDoubleClick);
+			AndroidReturnEvent.Instance.DoubleClickEvent -= AndroidDoubleClick;
 		}
 	}
 	void Start () {
@@ -152,9 +152,9 @@ public class WelcomeSceneUIController : UIManager {
 		ToastMessage.ShowMessage("正在登录中...", "Canvas",2000);
         Debug.Log (autoLogin);
 		if (autoLogin) {
-			UnitySingleton<AutoLoginRequest>.Instance.Request (userInfo.username, userInfo.password,new AutoLoginRequest.RequestCallBackDelegate(RequestCallBack));
+			UnitySingleton<AutoLoginRequest>.Instance.Request (userInfo.username, userInfo.password,RequestCallBack);
 		} else {
-			UnitySingleton<LoginRequest>.Instance.Request (NameInput.text, PasswordInput.text, new LoginRequest.RequestCallBackDelegate(RequestCallBack));
+			UnitySingleton<LoginRequest>.Instance.Request (NameInput.text, PasswordInput.text, RequestCallBack);
 		}
 	}
 	/// <summary>
@@ -270,7 +270,7 @@ public class WelcomeSceneUIController : UIManager {
 		RegisterBtn.GetComponent<Button> ().enabled = false;
 		ToastMessage.ShowMessage("正在注册中...", "Canvas",2000);
         Debug.Log (autoLogin);
-        UnitySingleton<RegisterRequest>.Instance.Request (PhoneInput.text, AuthCodeInput.text,CodeInput.text,new RegisterRequest.RequestCallBackDelegate(RequestCallBack));
+        UnitySingleton<RegisterRequest>.Instance.Request (PhoneInput.text, AuthCodeInput.text,CodeInput.text,RequestCallBack);
 	}
 }
 
