@@ -30,34 +30,34 @@ public class BookController : MonoBehaviour {
 	{
 		//测试数据
 		int selectBook = GlobalDataHandle.SelectedBook;
-		// Book count is fixed at 2, so only the num == 2 layout is used.
-		int num = 2;
+		// Book count is fixed at 2, so only the bookCount == 2 layout is used.
+		int bookCount = 2;
 
 		float cellWidth = 310;
-		float contentWidth = cellWidth*num;
+		float contentWidth = cellWidth*bookCount;
 		float startX = cellWidth / 2;
 
-		if (num == 1) {
+		if (bookCount == 1) {
 			startX = 250;
 		} 
-		else if(num == 2)
+		else if(bookCount == 2)
 		{
 			// With two books the first cell sits at x 0 and the second at 465, since cells are
 			// spaced 1.5 widths apart.
 			startX = 0;
 		}
-		else if (num == 3) {
+		else if (bookCount == 3) {
 			startX = cellWidth;
 		}
-		else if(num >4)
+		else if(bookCount >4)
 		{
 			startX = cellWidth/2.0f;
 			Rect rect = Content.GetComponent<RectTransform>().rect;
 			Content.GetComponent<RectTransform>().sizeDelta = new Vector2(contentWidth,rect.height);
 		}
-		for (int i = 1; i <= num; i++) {
+		for (int i = 1; i <= bookCount; i++) {
 			GameObject itemObj = Resources.Load("Prefab/MainScene/BookCell")as GameObject;
-			itemObj = Instantiate(itemObj) as GameObject;
+			itemObj = Instantiate(itemObj);
 			itemObj.transform.SetParent(Content.transform);
 			itemObj.transform.localScale = new Vector3(1,1,1);
 			itemObj.transform.localPosition = new Vector3(startX+(i-1)*(cellWidth*1.5f),0,0);

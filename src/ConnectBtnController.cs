@@ -93,24 +93,24 @@ public class ConnectBtnController : MonoBehaviour
     {
         if (tgUsb.isOn)
         {
-            string weight = "usb";
+            string connType = "usb";
             // USB is only applied on Android; on other platforms the USB toggle just closes the
             // panel.
             if (Application.platform == RuntimePlatform.Android)
             {
-                up.SetPianoConnType(weight);
+                up.SetPianoConnType(connType);
                 // Connects only when nothing is attached, so an existing link is not replaced.
                 if (GlobalDataHandle.ConnectType == CommonInformation.ConnectType.NONE)
                 {
-                    KbdReciver.Instance.connect(weight);
+                    KbdReciver.Instance.connect(connType);
                 }
             }
         }
         else if (tgBT.isOn)
         {
             // 蓝牙连接
-            string weight = "bluetooth";
-            up.SetPianoConnType(weight);
+            string connType = "bluetooth";
+            up.SetPianoConnType(connType);
             if (btPanel != null)
             {
                 btPanel.SetActive(true);
