@@ -288,22 +288,20 @@ public class PraticeControl : MonoBehaviour
 
 		bool isInReturnSystem = false;
 
-		int systemCosTmp = dbScoreInfo.pages [curMeasure.page - 1].systems.Count;
-
-		PageInfo pageinfo = dbScoreInfo.pages [curMeasure.page - 1];
+		int systemCount = dbScoreInfo.pages [curMeasure.page - 1].systems.Count;
 
 		float noteOffsetY = 0;
 		float systemBottomY = 0;
 
-		if (systemCosTmp == curMeasure.system) {//读取小节是此乐谱最后一谱行	
+		if (systemCount == curMeasure.system) {//读取小节是此乐谱最后一谱行	
 			isInReturnSystem = true;
-			if (systemCosTmp > 1) {
+			if (systemCount > 1) {
 				// Index is one before the current measure's list position, so a page whose last
 				// system starts the list would run below zero.
 				int lastSystemFirstInMeasure = measureNum - firstMeasureNum - 1;
 				// Walks back to the last measure of the previous system, whose top is used as the
 				// scroll anchor for the final system of the page.
-				while (dbMeasure [lastSystemFirstInMeasure].system >= systemCosTmp) {//上一行
+				while (dbMeasure [lastSystemFirstInMeasure].system >= systemCount) {//上一行
 					--lastSystemFirstInMeasure;
 				}
 				systemBottomY = dbMeasure [lastSystemFirstInMeasure].top_y*scale;
@@ -322,7 +320,7 @@ public class PraticeControl : MonoBehaviour
 		Vector2 cursorBvgPos;
 		cursorBvgPos = new Vector2 ();
 
-		if (isInReturnSystem && systemCosTmp != 1) {//若不为乐谱第一行，判断是否为折返谱行
+		if (isInReturnSystem && systemCount != 1) {//若不为乐谱第一行，判断是否为折返谱行
 
 			float bottomY = GetBottomY (measureNum);
 			float allBottom = systemBottomY + firstSystemTopY;
@@ -805,11 +803,6 @@ public class PraticeControl : MonoBehaviour
     }
 
 	private void ClearNoteStatusForNextSegment(NoteObject psItem){
-		int measureOfMeasureStatus = psItem.idxMeasure-1;
-		if (measureOfMeasureStatus < 0) {
-			measureOfMeasureStatus = 0;
-		}
-
 		if (psItem.isLastNote) {
 			return;
 		}
@@ -819,7 +812,7 @@ public class PraticeControl : MonoBehaviour
 			if (psItem.next.idxMeasure == psItem.idxMeasure) {
 				return;
 			} else if (psItem.next.idxMeasure < psItem.idxMeasure) {
-				UnityEngine.Debug.Log ("清理音符标记");
+				Debug.Log ("清理音符标记");
 				NoteObject tmpNote = psItem.next;
 				do {
 					if (tmpNote.mark != null) {
