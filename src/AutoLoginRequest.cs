@@ -64,8 +64,7 @@ public class AutoLoginRequest: UnitySingleton<AutoLoginRequest>
 				Debug.Log("数据请求错误"); 
 			}else if((jd = LitJson.JsonMapper.ToObject(wwwData.text))["result"].ToString() == "200"){ 
 				Debug.Log("AutoLoginRequest Success");
-                string sign = jd["newSign"].ToString();
-                GlobalDataHandle.Sign = sign;
+                GlobalDataHandle.Sign = jd["newSign"].ToString();
 				GlobalDataHandle.Token = token;
                 GlobalDataHandle.Online = true ;
 			}else{

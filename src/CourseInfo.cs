@@ -235,8 +235,7 @@ public class LKConfig
             BookConfig bc = bookConfigList[book - 1];
             if (courseIndex <= bc.courseList.Count)
             {
-                CourseCell c = bc.courseList[courseIndex - 1];
-                return c;
+                return bc.courseList[courseIndex - 1];
             }
         }
         return null;

@@ -121,7 +121,6 @@ public class CourseInfoController : UnitySingleton<CourseInfoController>
         // for each active toggle.
         ToggleGroup group = FindObjectOfType<ToggleGroup>();
         IEnumerable<Toggle> toggles = group.ActiveToggles();
-        int i = 0;
         foreach (Toggle t in toggles)
         {
             if (t.isOn)
@@ -148,8 +147,6 @@ public class CourseInfoController : UnitySingleton<CourseInfoController>
         {
             this.LoadData();
         }
-
-        int courseIndex = GlobalDataHandle.SelectedCourse;
 
         LoadManager.LoadLoadingScene("NormalPratice");
     }

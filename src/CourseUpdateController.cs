@@ -63,7 +63,7 @@ public class CourseUpdateController : UnitySingleton<CourseUpdateController>
         CloseBtn.onClick.AddListener(() => { CloseBtnClick(CloseBtn); });
         UpdateBtn.onClick.AddListener(() => { UpdateBtnClick(UpdateBtn); });
 
-        ContinueBtn.onClick.AddListener(() => { ContinueBtnBtnClick(ContinueBtn); });
+        ContinueBtn.onClick.AddListener(() => { ContinueBtnClick(ContinueBtn); });
         CancelBtn.onClick.AddListener(() => { CancelBtnClick(CancelBtn); });
     }
 
@@ -90,8 +90,6 @@ public class CourseUpdateController : UnitySingleton<CourseUpdateController>
     /// </summary>
     private void RefreshNetWorkState()
     {
-        NetworkReachability state = Application.internetReachability;
-
         // Mobile data still allows the download; only the message warns the user.
         if (Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork)
         {
@@ -103,7 +101,7 @@ public class CourseUpdateController : UnitySingleton<CourseUpdateController>
             ContentText.text = "当前处于WIFI环境下";
             canDownLoad = true;
         }
-        else if (state == NetworkReachability.NotReachable)
+        else if (Application.internetReachability == NetworkReachability.NotReachable)
         { //没有连接到网络
             ContentText.text = "网络异常请检查网络";
             BtnTxt.text = "重新连接";
@@ -114,7 +112,7 @@ public class CourseUpdateController : UnitySingleton<CourseUpdateController>
     /// <summary>
     /// 继续下载事件
     /// </summary>
-    private void ContinueBtnBtnClick(Button go)
+    private void ContinueBtnClick(Button go)
     {
         Panel1.SetActive(true);
         Panel2.SetActive(false);

@@ -145,9 +145,8 @@ public class CourseUpdateRequest : UnitySingleton<CourseUpdateRequest>
         if (www.isDone)
         {
             byte[] dataBytes = www.bytes;
-            int dataLength = dataBytes.Length;
             // Any earlier temp.zip is replaced by the newly downloaded bytes.
-            CreateFile(Application.persistentDataPath, "xxx", dataBytes, dataLength);
+            CreateFile(Application.persistentDataPath, "xxx", dataBytes, dataBytes.Length);
             FileInfo fileInfo = new FileInfo(Application.persistentDataPath + "/temp.zip");
             if (fileInfo.Exists)
             {
